@@ -429,7 +429,7 @@ namespace RENNEREL
         /// and 270 degrees is turned 180 degrees so the text is never upside down.
         /// </summary>
         public static void plot_Text(SKCanvas sender, float x, float y, string A, int size,float si,float co, SKColor color1,
-            int align, int V_algn, int Fnt)
+            int align = 1, int V_algn = 1, int Fnt = 0)
         {
             SKPaint paint = new SKPaint
             {

@@ -1,4 +1,3 @@
-using GCAD__2D;
 using SkiaSharp;
 using System;
 

@@ -1,0 +1,24 @@
+// Stand-in for the school server (sign-in, classes, quizzes, questions, categories, submissions) and a plain
+// chat-completion service: a small working replacement whose data sits in stubs/Server/data/.
+// Run: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
+using RENNEREL.Server;
+
+SchoolServer.Build(args).Run();
+
+namespace RENNEREL.Server
+{
+    public static class SchoolServer
+    {
+        /// <summary>The folder of the data files (copied beside the program).</summary>
+        public static string DataDir => Path.Combine(AppContext.BaseDirectory, "data");
+
+        public static WebApplication Build(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            builder.Logging.ClearProviders();
+            var app = builder.Build();
+            // Each area maps its endpoints here.
+            return app;
+        }
+    }
+}
