@@ -3,7 +3,7 @@ namespace RENNEREL
     public static partial class Class1
     {
         // User
-        public static string tel = "", userType = "", userSchool = "", userClass = "";
+        public static string tel = "", userType = "", userSchool = "", userClass = "", token = "";
 
         public static Task<string> PostAsync(string data, string url) => throw new NotImplementedException();
         public static string Post(string data, string url) => throw new NotImplementedException();

@@ -17,7 +17,10 @@ namespace RENNEREL.Server
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.ClearProviders();
             var app = builder.Build();
-            // Each area maps its endpoints here.
+            SignIn.Map(app);
+            UserModels.Map(app);
+            Quiz.Map(app);
+            Chat.Map(app);
             return app;
         }
     }

@@ -1,0 +1,9 @@
+namespace RENNEREL.Server
+{
+    public static class Quiz
+    {
+        public static void Map(WebApplication app)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RENNEREL.Server
+{
+    public static class SignIn
+    {
+        public static void Map(WebApplication app)
+        {
+        }
+    }
+}

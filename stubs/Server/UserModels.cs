@@ -1,0 +1,9 @@
+namespace RENNEREL.Server
+{
+    public static class UserModels
+    {
+        public static void Map(WebApplication app)
+        {
+        }
+    }
+}
