@@ -15,9 +15,11 @@ namespace RENNEREL
         public static int[] MorS = new int[1];
         public static NQM_SHOW_CONTROL NQM_SHOW = new NQM_SHOW_CONTROL(false, false, false, false);
 
-        /// <summary>Angle in degrees, [0, 360), of the direction (co, si); sico_alph_arc does the work.</summary>
+        /// <summary>Angle in degrees, [0, 360), of the direction (co, si); sico_alph_arc does the work on the unit vector.</summary>
         public static void sico_alph(double si, double co, ref double alph)
         {
+            double r = Math.Sqrt(si * si + co * co);
+            if (r > 0) { si /= r; co /= r; }
             float a = 0;
             sico_alph_arc((float)si, (float)co, ref a);
             alph = a;
@@ -210,7 +212,8 @@ namespace RENNEREL
 
         /// <summary>
         /// Node labels A, B, C… in node order, one per position, set 16 units out in the direction
-        /// of the eight round the node that lies furthest from its members and its support.
+        /// of the eight round the node that lies furthest from its members and its support
+        /// (a fixed support's ground line included).
         /// </summary>
         public static void plot_ABC(SKCanvas sender)
         {
@@ -231,7 +234,9 @@ namespace RENNEREL
                     if (!Same(P_XY[j], P_XY[i]) || Joi[j].SUP == 0) continue;
                     double a = Joi[j].Para_sup[0], b = Joi[j].Para_sup[1];
                     int sup = Joi[j].SUP;
-                    used.Add(sup == 1 ? sico_alph(a, b) : sup == 2 || sup == 6 || sup == 9 ? (b > 0 ? 0 : 180) : a == -1 ? 270 : 90);
+                    double d = sup == 1 ? sico_alph(a, b) : sup == 6 ? (b >= 0 ? 0 : 180) : sup == 2 || sup == 9 ? (b > 0 ? 0 : 180)
+                        : sup == 7 ? (a >= 0 ? 90 : 270) : a == -1 ? 270 : 90;
+                    used.AddRange(sup == 1 ? new double[] { d, d - 90, d + 90 } : new double[] { d });
                 }
                 double best = 225, score = -1;
                 foreach (double c in new double[] { 225, 315, 135, 45, 270, 180, 0, 90 })
@@ -263,7 +268,7 @@ namespace RENNEREL
                 }
                 if (v.Count < 2) continue;
                 v.Sort();
-                float at = axis == 0 ? Y_max + 45 : X_max + 45;
+                float at = axis == 0 ? Y_max + 60 : X_max + 45;
                 SKPoint S(float t) => axis == 0 ? new SKPoint((float)(t * SCA + X_S), at) : new SKPoint(at, (float)(t * SCA + Y_S));
                 sender.DrawLine(S(v[0]), S(v[^1]), pen);
                 for (int i = 0; i < v.Count; i++)

@@ -265,7 +265,7 @@ namespace RENNEREL
             nums = GET_ele_node(Nod, 1);
             // GET_ele_node returns a 1-based array, so a single member sits at nums[1]. When there
             // are more members, Flag stays 0 and the symbol stays at the node itself with beta 0.
-            if (nums.Length <= 1)
+            if (nums.Length == 2)
             {
                 sico_alph(Class1.Ele[nums[1]].c[0], Class1.Ele[nums[1]].c[1], ref sign0);
                 if (Class1.Ele[nums[1]].II == Nod) //若II端为节点，则量xp0
