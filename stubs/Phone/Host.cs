@@ -24,6 +24,7 @@ public sealed class Host
     readonly Queue<string?> answers = new();
     TaskCompletionSource<string?>? pending;
     readonly Dictionary<SKCanvasView, string> drawn = new();
+    static int saved;
 
     public List<string> Dialogs { get; } = new();
     public List<string> Pngs { get; } = new();
@@ -87,12 +88,17 @@ public sealed class Host
         Directory.CreateDirectory(dir);
         lock (Pngs)
         {
-            var path = Path.Combine(dir, $"{Pngs.Count + 1:000}-{(c.Parent is null ? "canvas" : PageOf(c)?.GetType().Name)}.png");
+            var path = Path.Combine(dir, $"{++saved:000}-{PageOf(c)?.GetType().Name ?? "canvas"}.png");
             using (var data = c.Snapshot!.Encode(SKEncodedImageFormat.Png, 100))
                 File.WriteAllBytes(path, data.ToArray());
             Pngs.Add(path);
             drawn[c] = path;
         }
+    }
+
+    string? Png(SKCanvasView c)
+    {
+        lock (Pngs) return drawn.TryGetValue(c, out var png) ? "<png " + png + ">" : null;
     }
 
     static Page? PageOf(Element e) => e as Page ?? (e.Parent is { } p ? PageOf(p) : null);
@@ -107,12 +113,12 @@ public sealed class Host
         {
             string? line = e switch
             {
-                Label l => l.FormattedText?.ToString() ?? l.Text,
+                Label l => TextOf(l),
                 Button b => $"[{b.Text}]" + (enabled ? "" : " (disabled)"),
                 RadioButton r => (r.IsChecked ? "(x) " : "( ) ") + TextOf(r),
                 InputView i when i is Entry or Editor => Field(p, i),
                 WebView w => w.Handler?.PlatformView is Android.Webkit.WebView v ? Web(v) : null,
-                SKCanvasView c => drawn.TryGetValue(c, out var png) ? "<png " + png + ">" : null,
+                SKCanvasView c => Png(c),
                 _ => null,
             };
             if (!string.IsNullOrWhiteSpace(line)) sb.AppendLine(line);
@@ -215,7 +221,7 @@ public sealed class Host
         foreach (var c in Visible(CurrentPage).Select(x => x.Item1).OfType<SKCanvasView>()) Draw(c);
     }
 
-    /// <summary>Waits until the screen has not changed for 300 ms and the page is enabled (at most 10 s).</summary>
+    /// <summary>Waits until the screen has not changed for 300 ms, the page is enabled and nothing shows it is busy (at most 10 s).</summary>
     public async Task Settle()
     {
         string last = "";
@@ -225,8 +231,9 @@ public sealed class Host
             if (Pending != null) return true;
             var s = Screen();
             if (s != last) { last = s; since = DateTime.Now; }
-            return DateTime.Now - since > TimeSpan.FromMilliseconds(300) && CurrentPage.IsEnabled;
-        });
+            return DateTime.Now - since > TimeSpan.FromMilliseconds(300) && CurrentPage.IsEnabled
+                && !Visible(CurrentPage).Any(x => x.Item1 is ActivityIndicator { IsRunning: true });
+        }).ConfigureAwait(false);
     }
 
     public async Task<bool> WaitFor(Func<bool> cond, double seconds = 10)
@@ -236,7 +243,7 @@ public sealed class Host
         {
             try { if (cond()) return true; } catch (Exception) { }
             if (DateTime.Now > end) return false;
-            await Task.Delay(50);
+            await Task.Delay(50).ConfigureAwait(false);
         }
     }
 
