@@ -1,0 +1,97 @@
+using Microsoft.Maui.Controls;
+using RENNEREL.Phone;
+using SkiaSharp;
+using Xunit;
+
+namespace RENNEREL.Tests;
+
+public class ModelTests
+{
+    [Fact]
+    public async Task EverySampleDrawsOnTheModelPage()
+    {
+        var host = Host.Start();
+        var log = new StringWriter();
+        var stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            await host.CurrentPage.Navigation.PushAsync(new OpenModel());
+            await host.Settle();
+            await host.Tap("上一个");
+            Assert.Contains("提示|已经是第一个模型|确定", host.Dialogs);
+            for (int i = 1; i <= 56; i++)
+            {
+                if (i > 1) await host.Tap("下一个");
+                Assert.Contains($"模型展示{i}/56", host.Screen());
+                Assert.Equal(i, host.Pngs.Count);
+                using var png = SKBitmap.Decode(host.Pngs[^1]);
+                // Members are drawn in blue (P.eCr): a model that failed to parse leaves the canvas white.
+                Assert.True(png.Pixels.Count(c => c == SKColors.Blue) > 100, $"sample {i}");
+                Assert.Equal(i - 1 == 27 ? 11 : 0, Class1.Type_STR);
+            }
+        }
+        finally { Console.SetOut(stdout); }
+        Assert.DoesNotContain("绘图错误", log.ToString());
+    }
+
+    [Fact]
+    public void SymbolicTokensGiveCoefficientSymbolAndPowerOfLength()
+    {
+        Class1.OPen_txt_file("0,0,10,0,0,0\n1,2,2,1,2\n0,0\n2*l,0\n1,2,1,-1\n1,-1,-1,0\n2,0,-1,0\n2,3,q*l*l\n1,0,1*q/l\n1,4,-.5*q*l,0.75\n4");
+        Assert.Equal(2f, Class1.P_XY[2].X);
+        Assert.Equal(2, Class1.Ele[1].L);
+        Assert.Equal(new[] { "", "l", "", "", "q" }, Class1.PARA_CHAR);
+        Assert.Equal("ql^2", Label(Class1.Pnod[1].P, Class1.Pnod[1].about_L));
+        Assert.Equal("q/l", Label(Class1.Pele[1].q, Class1.Pele[1].about_L));
+        Assert.Equal((-0.5, 1, 0.75), (Class1.Pele[2].q, Class1.Pele[2].about_L, Class1.Pele[2].L1));
+
+        Class1.OPen_txt_file("0,0,10,0,0,1\n1,2,1,0,1\n0,0\n8,0\n1,2,1,-1\n1,-1,-1,-1\n1,0,4");
+        Assert.Equal(new[] { "", "", "", "", "" }, Class1.PARA_CHAR);
+        Assert.Equal("4", Label(Class1.Pele[1].q, Class1.Pele[1].about_L));
+    }
+
+    static string Label(double v, int lo)
+    {
+        string s = "";
+        P.Plot_load_char(v, ref s, ref lo);
+        return s;
+    }
+
+    [Fact]
+    public void TieLinesShareDisplacementNumbers()
+    {
+        // Nodes 2 and 3 share x and y (a hinge), node 1 is tied forward to node 4, node 5 is fixed.
+        Class1.OPen_txt_file("0,0,0,0,0,0\n3,5,3,0,0\n0,0\n1,0\n1,0\n0,0\n1,1\n4,2,1,-1\n1,2,1,-1\n3,5,1,-1\n1,4,4,0\n3,2,2,0\n5,-1,-1,-1");
+        int[,] c = Class1.CODE_DISP_NOD;
+        Assert.Equal((c[1, 2], c[2, 2]), (c[1, 3], c[2, 3]));
+        Assert.NotEqual(c[3, 2], c[3, 3]);
+        Assert.Equal((c[1, 4], c[2, 4]), (c[1, 1], c[2, 1]));
+        Assert.Equal((0, 0, 0), (c[1, 5], c[2, 5], c[3, 5]));
+        Assert.Equal(15 - 3 - 4, Enumerable.Range(1, 5).SelectMany(n => new[] { c[1, n], c[2, n], c[3, n] }).Where(v => v > 0).Distinct().Count());
+    }
+
+    [Fact]
+    public void FiveFieldModelsAndQuestionsWithoutMembersParse()
+    {
+        Class1.OPen_txt_file("3,4,2,0,0\n0,0\n4,0\n6,0\n6,-3,m\n1,2,EI,-1\n2,3,EI,-1\n3,4,EI,-1\n1,-1,-1,0\n2,0,-2,0,0,0.28125,0");
+        Assert.Equal((3, 4, 2, true, 0), (Class1.N_ele, Class1.N_nod, Class1.N_s, Class1.IS_DYN, Class1.Type_STR));
+        Assert.Equal((2, 0, -2, 0), (Class1.Sn[0, 2], Class1.Sn[1, 2], Class1.Sn[2, 2], Class1.Sn[3, 2]));
+        Assert.Equal(new SKPoint(6, -3), Class1.P_XY[4]);
+
+        Class1.OPen_txt_file("0,0,20002,0,0,0\n0,0,0,0,0\n判断题\n正确@错误@0");
+        Assert.Equal((0, 0, 20002, false), (Class1.N_ele, Class1.N_nod, Class1.Method_Solution, Class1.IS_DYN));
+    }
+
+    [Fact]
+    public void ArchIsTheParabolaThroughItsSpringingsAndCrown()
+    {
+        Class1.OPen_txt_file("11,4,4,0,0,1\n0,2\n0,0\n16,0\n8,-4\n1,2,10,0,1\n2,5,40,0.5\n5,2,-2\n1,1");
+        Assert.Equal((3, 2, 2, 0, 2), (Class1.N_nod, Class1.N_ele, Class1.N_s, Class1.N_P_nod, Class1.N_P_ele));
+        Assert.Equal((1, 3, 3, 2), (Class1.Ele[1].II, Class1.Ele[1].JJ, Class1.Ele[2].II, Class1.Ele[2].JJ));
+        Assert.Equal((5, 40, 0.5), (Class1.Pele[2].Typ, Class1.Pele[2].q, Class1.Pele[2].L1));
+        Assert.Equal(0, Class1.ARC_type);
+        foreach (var p in Class1.P_XY.Skip(1))
+            Assert.Equal(p.Y, Class1.ARC_abc[1] * p.X * p.X + Class1.ARC_abc[2] * p.X + Class1.ARC_abc[3], 6);
+    }
+}
