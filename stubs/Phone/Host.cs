@@ -283,7 +283,7 @@ public sealed class Host
     }
 
     async Task<string> Prompt(Page p, PromptArguments a) =>
-        (await Dialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }))!;
+        await Dialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }) is { } r && r != a.Cancel ? r : null!;
 
     // ---- platform pieces
 
