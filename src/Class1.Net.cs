@@ -1,3 +1,7 @@
+using System.Text;
+using System.Web;
+using Newtonsoft.Json.Linq;
+
 namespace RENNEREL
 {
     public static partial class Class1
@@ -5,10 +9,57 @@ namespace RENNEREL
         // User
         public static string tel = "", userType = "", userSchool = "", userClass = "", token = "";
 
-        public static Task<string> PostAsync(string data, string url) => throw new NotImplementedException();
-        public static string Post(string data, string url) => throw new NotImplementedException();
-        public static string joinUserInfo(string data) => throw new NotImplementedException();
-        public static string ConvertDateTimeInt(DateTime time) => throw new NotImplementedException();
-        public static void INFO_LOGO(bool flag) => throw new NotImplementedException();
+        static readonly HttpClient Http = new HttpClient();
+
+        /// <summary>
+        /// Sends data (an already encoded form body "a=1&amp;b=2") as a form-encoded POST to url, through
+        /// Server_URL, and gives back the reply body. A failed request gives "": the callers test
+        /// str.IndexOf('{') == 0 and treat anything else as "nothing found".
+        /// </summary>
+        public static async Task<string> PostAsync(string data, string url)
+        {
+            try
+            {
+                var content = new StringContent(data, Encoding.UTF8, "application/x-www-form-urlencoded");
+                using var response = await Http.PostAsync(Server_URL(url), content).ConfigureAwait(false);
+                return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+
+        /// <summary>The synchronous twin of PostAsync (OpenModel.GetCat runs on the UI thread).</summary>
+        public static string Post(string data, string url) => Task.Run(() => PostAsync(data, url)).GetAwaiter().GetResult();
+
+        /// <summary>Appends the signed-in user's credentials (tel, token) to a form body.</summary>
+        public static string joinUserInfo(string data)
+        {
+            return data + (data.Length > 0 ? "&" : "") + "tel=" + HttpUtility.UrlEncode(tel) + "&token=" + HttpUtility.UrlEncode(token);
+        }
+
+        /// <summary>Unix time of time, in seconds (the work list's beginTime/endTime).</summary>
+        public static long ConvertDateTimeInt(DateTime time) => new DateTimeOffset(time).ToUnixTimeSeconds();
+
+        /// <summary>
+        /// Refreshes the user's information (type, school, class) from the server for the signed-in
+        /// credentials when refresh is true; a failed request leaves the fields as they are.
+        /// </summary>
+        public static void INFO_LOGO(bool refresh)
+        {
+            if (!refresh) return;
+            string str = Post(joinUserInfo(""), "https://school.example/api/user/info");
+            if (str.IndexOf('{') == 0)
+            {
+                JObject data = JObject.Parse(str);
+                if (data["code"]?.ToString() == "1")
+                {
+                    userType = data["payLoad"]["userType"]?.ToString() ?? "";
+                    userSchool = data["payLoad"]["school"]?.ToString() ?? "";
+                    userClass = data["payLoad"]["className"]?.ToString() ?? "";
+                }
+            }
+        }
     }
 }
