@@ -1,0 +1,53 @@
+// Sign-in through MainPage (issue 3): Navi's header and buttons by user type, and the refused sign-ins.
+using RENNEREL.Phone;
+using Xunit;
+
+namespace RENNEREL.Tests;
+
+public class SignInTests
+{
+    /// <summary>Types the phone number and password into MainPage and taps 登录.</summary>
+    internal static async Task SignIn(Host h, string tel, string password = "123456")
+    {
+        h.Type("Tel", tel);
+        h.Type("Pwd", password);
+        await h.Tap("登录");
+    }
+
+    [Fact]
+    public async Task Navi_ShowsHeaderAndButtonsOfTheUserType()
+    {
+        TestServer.Start();
+        var h = Host.Start();
+        await SignIn(h, "13800000001");
+        Assert.IsType<Navi>(h.CurrentPage);
+        Assert.Contains("示例大学学生：13800000001", h.Screen());
+        Assert.Contains("土木2301班", h.Screen());
+        Assert.Contains("[📝课堂小测]\n", h.Screen());
+        Assert.Contains("[⚡快问快答]\n", h.Screen());
+
+        await h.Back();
+        await SignIn(h, "13800000010");
+        Assert.Contains("示例大学主讲教师：13800000010", h.Screen());
+        Assert.Contains("[课堂小测（学生视角）]\n", h.Screen());
+        Assert.Contains("[⚡快问快答] (disabled)", h.Screen());
+
+        await h.Back();
+        await SignIn(h, "13800000020");
+        Assert.Contains("免费用户：13800000020", h.Screen());
+        Assert.Contains("[📝课堂小测] (disabled)", h.Screen());
+        Assert.Contains("[⚡快问快答] (disabled)", h.Screen());
+    }
+
+    [Fact]
+    public async Task SignIn_EmptyPhoneOrWrongPassword_AlertsAndStays()
+    {
+        TestServer.Start();
+        var h = Host.Start();
+        await SignIn(h, "");
+        Assert.Contains("提示|请输入手机号|确定", h.Dialogs);
+        await SignIn(h, "13800000001", "wrong");
+        Assert.Contains("提示|登录失败|确定", h.Dialogs);
+        Assert.IsType<MainPage>(h.CurrentPage);
+    }
+}
