@@ -2,6 +2,7 @@
 using System.Net;
 using System.Net.Sockets;
 using RENNEREL.Phone;
+using SkiaSharp;
 using Xunit;
 
 namespace RENNEREL.Tests;
@@ -28,6 +29,10 @@ public class UserModelTests
         Assert.False(s.Contains("动力学模型") || s.Contains("隐藏"));
         await h.Tap("静定梁与刚架");
         Assert.Contains("模型展示1/2", h.Screen());
+        // The canvas shows the category's first model, the cantilever: its member drawn in blue.
+        Assert.Equal((1, 2, 1), (Class1.N_ele, Class1.N_nod, Class1.N_s));
+        using (var png = SKBitmap.Decode(h.Pngs[^1]))
+            Assert.True(png.Pixels.Count(c => c == SKColors.Blue) > 100);
         await h.Tap("系统模型");
         Assert.Contains("模型展示1/56", h.Screen());
         Assert.DoesNotContain("主目录", h.Screen());
