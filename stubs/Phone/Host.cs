@@ -208,7 +208,7 @@ public sealed class Host
     {
         var p = CurrentPage;
         var i = Visible(p).Select(x => x.Item1).OfType<InputView>()
-            .FirstOrDefault(i => NameOf(p, i) == name || i.Placeholder == name)
+            .FirstOrDefault(i => (NameOf(p, i) ?? i.GetType().Name) == name || i.Placeholder == name)
             ?? throw new ArgumentException("no entry: " + name);
         i.Text = text;
     }
