@@ -243,7 +243,7 @@ namespace RENNEREL
             _isWebViewReady = true;
 
             // 异步执行渲染，避免阻塞UI线程
-            await Task.Run(() => ABBG(QQ.Text));
+            await UpdateWebViewContentAsync();
         }
 
 

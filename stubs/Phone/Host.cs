@@ -186,6 +186,7 @@ public sealed class Host
 
     public async Task Tap(string text)
     {
+        SynchronizationContext.SetSynchronizationContext(MainContext.Instance);
         var hits = Visible(CurrentPage).Where(x => x.Item1 is Button or RadioButton
             || x.Item1 is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()).ToList();
         var (e, enabled) = hits.FirstOrDefault(x => TextOf(x.Item1).Trim() == text);
@@ -287,6 +288,15 @@ public sealed class Host
 
     // ---- platform pieces
 
+    /// <summary>The main thread's context, as LLMShow asks for one: work posted to it runs on the pool with it still current.</summary>
+    sealed class MainContext : SynchronizationContext
+    {
+        public static readonly MainContext Instance = new();
+        public override void Post(SendOrPostCallback d, object? state) =>
+            ThreadPool.QueueUserWorkItem(_ => { SetSynchronizationContext(this); d(state); });
+        public override SynchronizationContext CreateCopy() => this;
+    }
+
     /// <summary>Runs the app's main-thread work at once on the calling thread.</summary>
     sealed class InlineDispatcher : IDispatcher, IDispatcherProvider
     {
@@ -334,13 +344,23 @@ public sealed class Host
             [nameof(IWebView.EvaluateJavaScriptAsync)] = (h, v, a) =>
             {
                 var r = (EvaluateJavaScriptAsyncRequest)a!;
-                r.SetResult(h.PlatformView.Eval(r.Script));
+                r.SetResult(h.PlatformView.Eval(AsWritten(r.Script)));
             },
         };
+        /// <summary>Android gets a script as written: undoes the eval('…') wrapping MAUI adds on other platforms.</summary>
+        static string AsWritten(string s)
+        {
+            var m = Regex.Match(s, @"^try\{JSON\.stringify\(eval\('(.*)'\)\)\}catch\(e\)\{'null'\};$", RegexOptions.Singleline);
+            return !m.Success ? s : Regex.Replace(m.Groups[1].Value, @"\\(u202[89]|.)", x => x.Groups[1].Value switch
+            {
+                "n" => "\n", "r" => "\r", "u2028" => "\u2028", "u2029" => "\u2029", var c => c,
+            });
+        }
         protected override Android.Webkit.WebView CreatePlatformView() => new();
         public void LoadHtml(string? html, string? baseUrl)
         {
             PlatformView.Html = html;
+            lock (PlatformView.Scripts) PlatformView.Scripts.Clear(); // a new page drops what scripts put in the old one
             VirtualView.Navigated(WebNavigationEvent.NewPage, baseUrl ?? "about:blank", WebNavigationResult.Success);
         }
         public void LoadUrl(string? url) =>
