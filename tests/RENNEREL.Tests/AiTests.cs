@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Microsoft.Maui.Controls;
 using RENNEREL.Phone;
 using Xunit;
@@ -6,7 +7,7 @@ namespace RENNEREL.Tests;
 
 public class AiTests
 {
-    /// <summary>随身智问 (AI_) on top of the sign-in page, as Navi's button pushes it.</summary>
+    /// <summary>随身智问 (AI_), pushed as Navi's button does.</summary>
     static async Task<Host> OpenAi()
     {
         TestServer.Start();
@@ -17,19 +18,45 @@ public class AiTests
     }
 
     [Fact]
-    public async Task ChapterQuestionShowsTheStreamedAnswer()
+    public async Task ChapterQuestionShowsTheStreamedAnswerOnce()
     {
         var host = await OpenAi();
         await host.Tap("内嵌知识点");
-        Assert.Contains("[稳定分析]", host.Screen());
+        Assert.All(Class1.Q_C_LLM, q => Assert.NotEmpty(q)); // every line of the data file names one of the chapters
+        Assert.Equal(Class1.Q_LLM.Length, Class1.Q_C_LLM.Sum(q => q.Count));
         await host.Tap("力法");
         await host.Tap("下一章");
         Assert.Contains("转角位移方程", host.Screen());
         await host.Tap("上一章");
         await host.Tap("力法的基本未知量");
-        Assert.True(await host.WaitFor(() => host.Screen().Contains("本机的对话服务替身")), host.Screen() + string.Join("\n", host.Dialogs));
-        System.IO.File.WriteAllText("/tmp/ai/screen1.txt", host.Screen());
+
+        Assert.True(await host.WaitFor(() => host.Screen().Contains("依据请求生成")), host.Screen());
+        var screen = host.Screen();
+        Assert.Single(Regex.Matches(screen, "消息数：2"));  // one request, its stream not mixed with another
+        Assert.Contains("问：力法的基本未知量、基本体系和基本方程是什么？", screen);
         var web = (Android.Webkit.WebView)host.CurrentPage.FindByName<WebView>("Wbb").Handler.PlatformView;
-        System.IO.File.WriteAllText("/tmp/ai/scripts1.txt", string.Join("\n=====\n", web.Scripts));
+        Assert.Contains(web.Scripts, s => s.Contains("<li>消息数：2</li>"));
+    }
+
+    [Fact]
+    public async Task FreeQuestionsCarryTheEarlierTurnAndTheCoursePrompt()
+    {
+        var host = await OpenAi();
+        host.Answer("土力学与地基基础");
+        await host.Tap("自由问答");
+        Assert.Contains("土力学与地基基础AI智问", host.Screen());
+
+        host.Type("InputEditor", "什么是有效应力原理？");
+        Assert.Contains("10/500", host.Screen());
+        await host.Tap("AI智问");
+        Assert.True(await host.WaitFor(() => host.Screen().Contains("消息数：2")), host.Screen());
+        host.Type("InputEditor", "固结理论呢？");
+        await host.Tap("AI智问");
+
+        Assert.True(await host.WaitFor(() => host.Screen().Contains("依据请求生成") && host.Screen().Contains("问：固结理论呢？")), host.Screen());
+        var screen = host.Screen();
+        Assert.Contains("消息数：4", screen);
+        Assert.Contains("上一个问题：什么是有效应力原理？", screen);
+        Assert.Contains("系统提示：你是一位经验丰富、循循善诱的土力学与地基基础导师", screen);
     }
 }
