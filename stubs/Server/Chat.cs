@@ -49,7 +49,7 @@ namespace RENNEREL.Server
             string earlier = Last(messages, "user", 1);
             return $"### 问：{Last(messages, "user", 0)}\n\n" +
                    $"- 消息数：{messages.Count}\n" +
-                   $"- 系统提示：{(system == "" ? "（无）" : system)}\n" +
+                   $"- 系统提示：{system}\n" +
                    (earlier == "" ? "" : $"- 上一个问题：{earlier}\n") +
                    $"- 模型：{model}\n\n" +
                    "> 本回答由本机的对话服务替身依据请求生成。\n";
