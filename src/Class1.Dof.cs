@@ -34,8 +34,7 @@ namespace RENNEREL
             for (int i = 1; i <= N_ele; i++)
             {
                 int a = Ele[i].II, b = Ele[i].JJ;
-                double dx = P_XY[b].X - P_XY[a].X, dy = P_XY[b].Y - P_XY[a].Y;
-                double L = Math.Sqrt(dx * dx + dy * dy), cs = dx / L, sn = dy / L;
+                double L = Ele[i].L, sn = Ele[i].c[0], cs = Ele[i].c[1];
                 var r = new double[n];
                 r[col[1, b]] += cs; r[col[1, a]] -= cs; r[col[2, b]] += sn; r[col[2, a]] -= sn;
                 rows.Add(r);
