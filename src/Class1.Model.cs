@@ -72,13 +72,13 @@ namespace RENNEREL
             {
                 if (Type_STR == 11)
                 {
-                    Ele[i].II = i == 1 ? 1 : 3; Ele[i].JJ = i == 1 ? 3 : 2; Ele[i].EA = 1;
+                    Ele[i].II = i == 1 ? 1 : 3; Ele[i].JJ = i == 1 ? 3 : 2;
                 }
                 else
                 {
                     f = Fields(lines[k++]);
                     Ele[i].II = (int)Sym(f[0], ref Lo); Ele[i].JJ = (int)Sym(f[1], ref Lo);
-                    Ele[i].EI = Sym(f[2], ref Lo); Ele[i].EA = Sym(f[3], ref Lo);
+                    Ele[i].EI = Sym(f[2], ref Lo);
                 }
                 double dx = P_XY[Ele[i].JJ].X - P_XY[Ele[i].II].X, dy = P_XY[Ele[i].JJ].Y - P_XY[Ele[i].II].Y;
                 Ele[i].L = Math.Sqrt(dx * dx + dy * dy);

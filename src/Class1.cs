@@ -11,7 +11,7 @@ namespace RENNEREL
         public struct ELE
         {
             public int II, JJ;
-            public double EI, EA, L;
+            public double EI, L;
             public double[] c;              // sin, cos, angle° of I→J
             public int[] jnt_endxy;
             public double[] Deformation_RO;
