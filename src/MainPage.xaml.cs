@@ -21,12 +21,7 @@ public partial class MainPage : ContentPage
             await DisplayAlert("提示", "请输入手机号", "确定");
             return;
         }
-        string str = "";
-        try
-        {
-            str = await Class1.PostAsync("tel=" + HttpUtility.UrlEncode(Tel.Text.Trim()) + "&password=" + HttpUtility.UrlEncode(Pwd.Text ?? ""), "https://school.example/api/user/login");
-        }
-        catch (Exception) { }
+        string str = await Class1.PostAsync("tel=" + HttpUtility.UrlEncode(Tel.Text.Trim()) + "&password=" + HttpUtility.UrlEncode(Pwd.Text ?? ""), "https://school.example/api/user/login");
         if (str.IndexOf('{') == 0)
         {
             JObject data = JObject.Parse(str);
