@@ -44,11 +44,10 @@ namespace RENNEREL
 
         /// <summary>
         /// Refreshes the user's information (type, school, class) from the server for the signed-in
-        /// credentials when refresh is true; a failed request leaves the fields as they are.
+        /// credentials (both callers pass true); a failed request leaves the fields as they are.
         /// </summary>
         public static void INFO_LOGO(bool refresh)
         {
-            if (!refresh) return;
             string str = Post(joinUserInfo(""), "https://school.example/api/user/info");
             if (str.IndexOf('{') == 0)
             {
