@@ -63,8 +63,6 @@ namespace RENNEREL
             {
                 f = Fields(lines[k++]);
                 P_XY[i] = new SKPoint((float)Sym(f[0], ref Lo), (float)Sym(f[1], ref Lo));
-                Joi[i].RES_SUP = new int[4];
-                Joi[i].Para_sup = new double[5];
             }
 
             Ele = new ELE[N_ele + 1];
@@ -83,7 +81,6 @@ namespace RENNEREL
                 double dx = P_XY[Ele[i].JJ].X - P_XY[Ele[i].II].X, dy = P_XY[Ele[i].JJ].Y - P_XY[Ele[i].II].Y;
                 Ele[i].L = Math.Sqrt(dx * dx + dy * dy);
                 Ele[i].c = Ele[i].L > 0 ? new double[] { dy / Ele[i].L, dx / Ele[i].L, Math.Atan2(dy, dx) * 180 / Math.PI } : new double[] { 0, 1, 0 };
-                Ele[i].jnt_endxy = new int[2];
                 Ele[i].Deformation_RO = new double[2];
             }
             IS_TRUSS = N_ele > 0 && Ele.Skip(1).All(e => e.EI == 0);
