@@ -21,7 +21,7 @@ namespace Android.App
 
 namespace Android.Content.PM
 {
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+    public enum LaunchMode { SingleTop }
 
     [Flags]
     public enum ConfigChanges
@@ -38,21 +38,17 @@ namespace Android.OS
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer }
 }
 
 namespace Android.Views
 {
-    public enum LayerType { None, Software, Hardware }
+    public enum LayerType { Hardware }
 }
 
 namespace Java.Lang
 {
-    public class Object
-    {
-        public Object() { }
-        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
-    }
+    public class Object { }
 
     /// <summary>A Java string, as EvaluateJavascript hands its result over.</summary>
     public class String(string value) : Object
@@ -84,7 +80,7 @@ namespace Android.Webkit
 
     /// <summary>
     /// The platform web view: it keeps the HTML it was given and every script it was asked to run;
-    /// <see cref="Evaluator"/> (set by the phone) answers scripts, "null" when unset.
+    /// having no script engine, it answers each script with "null".
     /// </summary>
     public class WebView : Java.Lang.Object
     {
@@ -92,14 +88,13 @@ namespace Android.Webkit
         public Android.Views.LayerType LayerType { get; private set; }
         public string? Html { get; set; }
         public List<string> Scripts { get; } = new();
-        public Func<string, string>? Evaluator { get; set; }
 
         public void SetLayerType(Android.Views.LayerType layerType, object? paint) => LayerType = layerType;
 
         public string Eval(string script)
         {
             lock (Scripts) Scripts.Add(script);
-            return Evaluator?.Invoke(script) ?? "null";
+            return "null";
         }
 
         public void EvaluateJavascript(string script, IValueCallback? callback) =>
