@@ -1,7 +1,7 @@
 // Quiz stand-in of the school server (课堂小测, 快问快答): the quizzes, quick questions and question bodies sit
 // in data/quiz.json. A quiz's open window is set around the server's own clock at each request, so the
 // data never expires. Each submission is kept in Submissions and printed to the console.
-using System.Text.Json;
+using static RENNEREL.Server.SchoolServer;
 
 namespace RENNEREL.Server
 {
@@ -27,9 +27,7 @@ namespace RENNEREL.Server
         }
         public sealed record Submission(string Tel, string Title, string QuestionId, int Score, string Text, string Answer);
 
-        static readonly Store Data = JsonSerializer.Deserialize<Store>(
-            File.ReadAllText(Path.Combine(SchoolServer.DataDir, "quiz.json")),
-            new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
+        static readonly Store Data = Load<Store>("quiz.json");
 
         /// <summary>Every submission received, in order.</summary>
         public static readonly List<Submission> Submissions = new();
@@ -45,35 +43,32 @@ namespace RENNEREL.Server
             return "小测：" + f(now.AddHours(-1)) + "-" + f(now.AddHours(2)) + "N里N面N是N名N字N" + w.Name + "SCR" + w.NumberId;
         }
 
-        static IEnumerable<object> Bodies(IEnumerable<int> ids) =>
+        /// <summary>The question bodies ({numberId, content}) of the ids, in that order, unknown ids left out.</summary>
+        public static IEnumerable<object> Bodies(IEnumerable<int> ids) =>
             ids.Select(id => Data.Questions.Find(q => q.NumberId == id)).Where(q => q != null).Select(q => new { numberId = q!.NumberId, content = q.Content });
 
         /// <summary>The reply of the student's current quiz or quick question: {title, questions:[{numberId, content}]}.</summary>
         static IResult Current(User? u, List<Work> works, Func<Work, string> title, string none)
         {
             var w = u == null ? null : works.Find(x => x.Classes.Contains(u.ClassId));
-            return w == null ? Results.Json(new { code = "0", msg = none })
-                : Results.Json(new { code = "1", payLoad = new { title = title(w), questions = Bodies(w.QuestionIds) } });
+            return w == null ? No(none) : Ok(new { title = title(w), questions = Bodies(w.QuestionIds) });
         }
 
         public static void Map(WebApplication app)
         {
-            UserModels.ByNumberIds = ids => Bodies(ids.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(s => int.TryParse(s, out int n) ? n : 0));
-
             app.MapPost("/api/teacher/practice/class/list", async (HttpRequest req) =>
             {
                 var u = SignIn.Auth(await req.ReadFormAsync());
-                return u == null ? Results.Json(new { code = "0", msg = "未登录" })
-                    : Results.Json(new { code = "1", payLoad = new { total = u.Classes.Count, data = u.Classes.Select(c => new { numberId = c.NumberId, name = c.Name }) } });
+                return u == null ? No() : Ok(new { total = u.Classes.Count, data = u.Classes.Select(c => new { numberId = c.NumberId, name = c.Name }) });
             });
             app.MapPost("/api/teacher/practice/work/list", async (HttpRequest req) =>
             {
                 var form = await req.ReadFormAsync();
                 var u = SignIn.Auth(form);
-                if (u == null) return Results.Json(new { code = "0", msg = "未登录" });
+                if (u == null) return No();
                 var jobs = Data.Works.Where(w => w.Classes.Contains(form["theClass"].ToString()))
                     .Select(w => new { numberId = w.NumberId, title = Title(w), questionCount = w.QuestionIds.Count, questionIds = w.QuestionIds }).ToList();
-                return Results.Json(new { code = "1", payLoad = new { total = jobs.Count, jobs } });
+                return Ok(new { total = jobs.Count, jobs });
             });
             app.MapPost("/api/student/practice/work/current", async (HttpRequest req) =>
                 Current(SignIn.Auth(await req.ReadFormAsync()), Data.Works, Title, "未发现课堂小测"));
@@ -83,12 +78,12 @@ namespace RENNEREL.Server
             {
                 var form = await req.ReadFormAsync();
                 var u = SignIn.Auth(form);
-                if (u == null) return Results.Json(new { code = "0", msg = "未登录" });
+                if (u == null) return No();
                 var s = new Submission(u.Tel, form["title"].ToString(), form["questionId"].ToString(),
                     int.TryParse(form["score"], out int score) ? score : 0, form["text"].ToString(), form["answer"].ToString());
                 lock (Submissions) Submissions.Add(s);
                 Console.WriteLine($"[提交] {s.Tel} {s.Title} 题{s.QuestionId} 得分{s.Score} 答案：{s.Answer}\n{s.Text}");
-                return Results.Json(new { code = "1", payLoad = "" });
+                return Ok("");
             });
         }
     }

@@ -1,7 +1,7 @@
 // Sign-in stand-in of the school server: the users sit in data/users.json; each sign-in gets a fresh
 // token kept in memory. Other areas find the signed-in user of a request with SignIn.Auth(form).
 using System.Collections.Concurrent;
-using System.Text.Json;
+using static RENNEREL.Server.SchoolServer;
 
 namespace RENNEREL.Server
 {
@@ -24,9 +24,7 @@ namespace RENNEREL.Server
 
     public static class SignIn
     {
-        public static readonly List<User> Users = JsonSerializer.Deserialize<List<User>>(
-            File.ReadAllText(Path.Combine(SchoolServer.DataDir, "users.json")),
-            new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
+        public static readonly List<User> Users = Load<List<User>>("users.json");
 
         static readonly ConcurrentDictionary<string, string> Tokens = new(); // token → tel
 
@@ -46,16 +44,16 @@ namespace RENNEREL.Server
             {
                 var form = await req.ReadFormAsync();
                 var u = Users.Find(x => x.Tel == form["tel"].ToString() && x.Password == form["password"].ToString());
-                if (u == null) return Results.Json(new { code = "0", msg = "手机号或密码错误" });
+                if (u == null) return No("手机号或密码错误");
                 string token = Guid.NewGuid().ToString("N");
                 Tokens[token] = u.Tel;
-                return Results.Json(new { code = "1", payLoad = Info(u, token) });
+                return Ok(Info(u, token));
             });
             app.MapPost("/api/user/info", async (HttpRequest req) =>
             {
                 var form = await req.ReadFormAsync();
                 var u = Auth(form);
-                return Results.Json(u == null ? (object)new { code = "0", msg = "未登录" } : new { code = "1", payLoad = Info(u, form["token"].ToString()) });
+                return u == null ? No() : Ok(Info(u, form["token"].ToString()));
             });
         }
     }
