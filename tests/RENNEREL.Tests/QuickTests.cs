@@ -10,9 +10,7 @@ public class QuickTests
     [Fact]
     public async Task Student_AnswersTheQuickQuestion_OtherClassHasNone()
     {
-        TestServer.Start();
-        var h = Host.Start();
-        await SignInTests.SignIn(h, "13800000001");
+        var h = await SignInTests.SignedIn("13800000001");
         int sent = Quiz.Submissions.Count;
         h.Answer("静定结构没有多余约束");
         await h.Tap("快问快答");

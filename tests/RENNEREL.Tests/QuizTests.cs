@@ -11,9 +11,7 @@ public class QuizTests
     [Fact]
     public async Task Student_TakesTheQuiz_SummaryCountsAndSubmissions()
     {
-        TestServer.Start();
-        var h = Host.Start();
-        await SignInTests.SignIn(h, "13800000001");
+        var h = await SignInTests.SignedIn("13800000001");
         int sent = Quiz.Submissions.Count;
         await h.Tap("课堂小测");
         Assert.Contains("静定结构小测", h.Screen());
@@ -50,9 +48,7 @@ public class QuizTests
     [Fact]
     public async Task Teacher_PicksOneOfTwoClasses_SeesTheQuiz_SendsNothing()
     {
-        TestServer.Start();
-        var h = Host.Start();
-        await SignInTests.SignIn(h, "13800000010");
+        var h = await SignInTests.SignedIn("13800000010");
         int sent = Quiz.Submissions.Count;
         h.Answer("土木2302班");
         await h.Tap("课堂小测");

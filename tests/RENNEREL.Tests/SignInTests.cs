@@ -14,12 +14,19 @@ public class SignInTests
         await h.Tap("登录");
     }
 
-    [Fact]
-    public async Task Navi_ShowsHeaderAndButtonsOfTheUserType()
+    /// <summary>The phone, started against the server stand-in and signed in as tel.</summary>
+    internal static async Task<Host> SignedIn(string tel)
     {
         TestServer.Start();
         var h = Host.Start();
-        await SignIn(h, "13800000001");
+        await SignIn(h, tel);
+        return h;
+    }
+
+    [Fact]
+    public async Task Navi_ShowsHeaderAndButtonsOfTheUserType()
+    {
+        var h = await SignedIn("13800000001");
         Assert.IsType<Navi>(h.CurrentPage);
         Assert.Contains("示例大学学生：13800000001", h.Screen());
         Assert.Contains("土木2301班", h.Screen());

@@ -11,9 +11,7 @@ public class UserModelTests
 {
     static async Task<Host> OpenModels()
     {
-        TestServer.Start();
-        var h = Host.Start();
-        await SignInTests.SignIn(h, "13800000001");
+        var h = await SignInTests.SignedIn("13800000001");
         await h.Tap("加载模型");
         return h;
     }
