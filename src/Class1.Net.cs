@@ -52,13 +52,16 @@ namespace RENNEREL
             if (str.IndexOf('{') == 0)
             {
                 JObject data = JObject.Parse(str);
-                if (data["code"]?.ToString() == "1")
-                {
-                    userType = data["payLoad"]["userType"]?.ToString() ?? "";
-                    userSchool = data["payLoad"]["school"]?.ToString() ?? "";
-                    userClass = data["payLoad"]["className"]?.ToString() ?? "";
-                }
+                if (data["code"]?.ToString() == "1") User_from(data["payLoad"]);
             }
+        }
+
+        /// <summary>The user's type, school and class from the payLoad of a sign-in or user-info reply.</summary>
+        internal static void User_from(JToken payLoad)
+        {
+            userType = payLoad["userType"]?.ToString() ?? "";
+            userSchool = payLoad["school"]?.ToString() ?? "";
+            userClass = payLoad["className"]?.ToString() ?? "";
         }
     }
 }

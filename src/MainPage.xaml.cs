@@ -28,9 +28,7 @@ public partial class MainPage : ContentPage
             if (data["code"]?.ToString() == "1")
             {
                 Class1.tel = Tel.Text.Trim();
-                Class1.userType = data["payLoad"]["userType"]?.ToString() ?? "";
-                Class1.userSchool = data["payLoad"]["school"]?.ToString() ?? "";
-                Class1.userClass = data["payLoad"]["className"]?.ToString() ?? "";
+                Class1.User_from(data["payLoad"]);
                 Class1.token = data["payLoad"]["token"]?.ToString() ?? "";
                 await Navigation.PushAsync(new Navi());
                 return;
