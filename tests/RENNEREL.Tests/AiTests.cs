@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Maui.Controls;
 using RENNEREL.Phone;
@@ -58,5 +60,43 @@ public class AiTests
         Assert.Contains("消息数：4", screen);
         Assert.Contains("上一个问题：什么是有效应力原理？", screen);
         Assert.Contains("系统提示：你是一位经验丰富、循循善诱的土力学与地基基础导师", screen);
+    }
+
+    [Fact]
+    public async Task PsychologyAccountAsksWithoutChoosingATutor()
+    {
+        // The phone as its own process (its build output, as `dotnet run` starts it): _selectedCourseIndex is
+        // static, and the tests above set it in this one.
+        var phone = Process.Start(new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Phone/bin/Debug/net10.0/Phone"))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8,
+            Environment = { ["RENNEREL_SERVER"] = TestServer.Start() },
+        });
+        var output = new StringBuilder();
+        phone.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        phone.BeginOutputReadLine();
+        async Task<bool> Send(string command, string waitFor)
+        {
+            phone.StandardInput.WriteLine(command);
+            for (var i = 0; i < 100; i++, await Task.Delay(200))
+                lock (output) if (output.ToString().Contains(waitFor)) return true;
+            return false;
+        }
+        try
+        {
+            phone.StandardInput.WriteLine("type Tel 13900000000");
+            phone.StandardInput.WriteLine("type Pwd 123456");
+            Assert.True(await Send("tap 登录", "随身智问"), output.ToString());
+            Assert.True(await Send("tap 随身智问", "自由问答"), output.ToString());
+            Assert.True(await Send("tap 自由问答", "积极心理治疗AI助手"), output.ToString());
+            phone.StandardInput.WriteLine("type InputEditor 考试前很紧张怎么办？");
+            Assert.True(await Send("tap AI智问", "消息数：2"), output.ToString());
+            phone.StandardInput.WriteLine("type InputEditor 睡不着呢？");
+            Assert.True(await Send("tap AI智问", "消息数：4"), output.ToString());
+            Assert.True(await Send("screen", "问：睡不着呢？"), output.ToString());
+            Assert.Contains("系统提示：你是一位专业、温暖且富有洞察力的积极心理治疗导师", output.ToString());
+            Assert.Contains("上一个问题：考试前很紧张怎么办？", output.ToString());
+        }
+        finally { phone.Kill(); }
     }
 }
