@@ -92,10 +92,11 @@ public class AiTests
             phone.StandardInput.WriteLine("type InputEditor 考试前很紧张怎么办？");
             Assert.True(await Send("tap AI智问", "消息数：2"), output.ToString());
             phone.StandardInput.WriteLine("type InputEditor 睡不着呢？");
-            Assert.True(await Send("tap AI智问", "消息数：4"), output.ToString());
-            Assert.True(await Send("screen", "问：睡不着呢？"), output.ToString());
+            // the tap prints the screen once the answer has settled; its last line names the earlier question
+            Assert.True(await Send("tap AI智问", "上一个问题：考试前很紧张怎么办？"), output.ToString());
+            Assert.Contains("消息数：4", output.ToString());
+            Assert.Contains("问：睡不着呢？", output.ToString());
             Assert.Contains("系统提示：你是一位专业、温暖且富有洞察力的积极心理治疗导师", output.ToString());
-            Assert.Contains("上一个问题：考试前很紧张怎么办？", output.ToString());
         }
         finally { phone.Kill(); }
     }
