@@ -30,7 +30,7 @@ namespace RENNEREL
             }
         }
 
-        /// <summary>The synchronous twin of PostAsync (OpenModel.GetCat runs on the UI thread).</summary>
+        /// <summary>The synchronous twin of PostAsync (INFO_LOGO and SUBMIT_to).</summary>
         public static string Post(string data, string url) => Task.Run(() => PostAsync(data, url)).GetAwaiter().GetResult();
 
         /// <summary>Appends the signed-in user's credentials (tel, token) to a form body.</summary>

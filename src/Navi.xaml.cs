@@ -329,16 +329,16 @@ public partial class Navi : ContentPage
                                 // and the job is skipped.
                                 if (Tii.Length==2)
                                 {
-                                    // Convert.ToDateTime uses the device's current culture. If a
-                                    // time does not parse, it throws instead of skipping the job.
-                                    System.DateTime dtStart = Convert.ToDateTime(Tii[0]);
-                                    System.DateTime dtEnd = Convert.ToDateTime(Tii[1]);
-                                    if (System.DateTime.Now > dtStart && System.DateTime.Now < dtEnd)
+                                    // The times are read in the device's current culture. A time
+                                    // that does not parse skips the job.
+                                    if (System.DateTime.TryParse(Tii[0], out System.DateTime dtStart) && System.DateTime.TryParse(Tii[1], out System.DateTime dtEnd)
+                                        && System.DateTime.Now > dtStart && System.DateTime.Now < dtEnd)
                                     {
                                         //获取题目
                                         int cco= (int)json["payLoad"]["jobs"][i]["questionCount"];
                                         if (cco >0)
                                         {
+                                            teacher_qu.Clear();
                                             for (int ii = 0; ii < cco; ii++) 
                                             {
                                                 string ssd = json["payLoad"]["jobs"][i]["questionIds"][ii].ToString();
@@ -401,6 +401,7 @@ public partial class Navi : ContentPage
                 }
             }
         }
+        teacher_qu.Clear();
         return false;
     }
     private void B_tea()

@@ -340,7 +340,7 @@ public partial class OpenModel : ContentPage
             
             // GetCat must fill MY_cat and MY_cattxt before the loop below, because the loop sends
             // one request per category id in MY_cat.
-            GetCat();
+            await GetCat();
             // The counts are cleared on each load so they line up with the category list GetCat
             // has just rebuilt.
             MY_catNum.Clear();
@@ -433,10 +433,11 @@ public partial class OpenModel : ContentPage
             // the page can respond.
             LoadingOverlay.IsVisible = false;
             this.IsEnabled = true;
-            // When no model was accepted from any category, the array in view is left unchanged
-            // and only a notice is shown.
+            // When no model was accepted from any category, the array in view is left unchanged,
+            // a notice is shown and the button loads again on the next press.
             if (Now_Dat_S.Count == 0)
             {
+                IS_My_Mo = false;
                 await DisplayAlert("系统提示", "未读取到SMIA存贮于用户自建模型的数据", "确定");
             }
             else
@@ -583,7 +584,7 @@ public partial class OpenModel : ContentPage
             Show.InvalidateSurface();
         }
     }
-    void GetCat()
+    async Task GetCat()
     {
         // IS_ent must start false on each call, so the recursion collects nodes only from the
         // point where the user-model node is found.
@@ -592,7 +593,7 @@ public partial class OpenModel : ContentPage
         string parameter = $"page=1&rows=50000";
         // The category tree is requested with a single page of up to 50000 rows, so that the full
         // tree comes back in one reply.
-        var responseMsg = Class1.Post(Class1.joinUserInfo(parameter), "https://stm.example/api/teacher/category/tree");
+        var responseMsg = await Class1.PostAsync(Class1.joinUserInfo(parameter), "https://stm.example/api/teacher/category/tree");
         if (responseMsg.IndexOf("{") == 0)
         {
             JObject jo = (JObject)JsonConvert.DeserializeObject(responseMsg);

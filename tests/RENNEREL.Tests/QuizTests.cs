@@ -59,4 +59,17 @@ public class QuizTests
         Assert.Contains("3/4", h.Screen());
         Assert.Equal(sent, Quiz.Submissions.Count);
     }
+
+    [Fact]
+    public async Task Teacher_QuizTimesThatDoNotParseInThePhonesCulture_SkipTheQuiz()
+    {
+        var h = await SignInTests.SignedIn("13800000010");
+        h.Answer("土木2301班");
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ar-SA"); // "2026/12/13 17:00" does not parse
+        try { await h.Tap("课堂小测"); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal("提示|未发现有效小测|确定", h.Dialogs[^1]);
+        Assert.True(h.CurrentPage.IsEnabled);
+    }
 }
