@@ -228,9 +228,8 @@ namespace RENNEREL
                 else { }
             }
 
-            // The streamed text in finalContent and the built HTML are not returned; callers
-            // always receive an empty string.
-            return "";
+            // The whole streamed text is returned, as GetResponseAsync returns its answer.
+            return finalContent;
         }
         public static async Task<string> GetResponseAsync(string prompt)
         {

@@ -41,6 +41,17 @@ public class AiTests
     }
 
     [Fact]
+    public async Task GetResReturnsTheStreamedAnswer()
+    {
+        await OpenAi();
+        var llm = typeof(AI_).Assembly.GetType("RENNEREL.LLM");
+        llm.GetMethod("DeepSeekHelper").Invoke(null, null);
+        var answer = await (Task<string>)llm.GetMethod("GetRes").Invoke(null, new object[] { "什么是弯矩？" });
+        Assert.Contains("问：什么是弯矩？", answer);
+        Assert.Contains("依据请求生成", answer);
+    }
+
+    [Fact]
     public async Task FreeQuestionsCarryTheEarlierTurnAndTheCoursePrompt()
     {
         var host = await OpenAi();
