@@ -36,6 +36,7 @@ namespace RENNEREL
             InitializeWebViewAsync()
             .ContinueWith(t =>
              {
+                 if (t.IsFaulted) DisplayAlert("错误", "加载失败: " + t.Exception.InnerException.Message, "确定");
              }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         /// <summary>

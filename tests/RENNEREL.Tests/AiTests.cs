@@ -9,10 +9,11 @@ namespace RENNEREL.Tests;
 
 public class AiTests
 {
-    /// <summary>随身智问 (AI_), pushed as Navi's button does.</summary>
-    static async Task<Host> OpenAi()
+    /// <summary>随身智问 (AI_), pushed as Navi's button does; server, when given, replaces the stand-in's address.</summary>
+    static async Task<Host> OpenAi(string server = null)
     {
         TestServer.Start();
+        if (server != null) Environment.SetEnvironmentVariable("RENNEREL_SERVER", server);
         var host = Host.Start();
         await host.CurrentPage.Navigation.PushAsync(new AI_());
         await host.Settle();
@@ -38,6 +39,20 @@ public class AiTests
         Assert.Contains("问：力法的基本未知量、基本体系和基本方程是什么？", screen);
         var web = (Android.Webkit.WebView)host.CurrentPage.FindByName<WebView>("Wbb").Handler.PlatformView;
         Assert.Contains(web.Scripts, s => s.Contains("<li>消息数：2</li>"));
+    }
+
+    [Fact]
+    public async Task ChapterQuestionReportsAnUnreachableService()
+    {
+        try
+        {
+            var host = await OpenAi("http://127.0.0.1:1"); // nothing listens there
+            await host.Tap("内嵌知识点");
+            await host.Tap("力法");
+            await host.Tap("力法的基本未知量");
+            Assert.True(await host.WaitFor(() => host.Dialogs.Any(d => d.StartsWith("错误|加载失败: "))), string.Join("\n", host.Dialogs));
+        }
+        finally { TestServer.Start(); }
     }
 
     [Fact]
