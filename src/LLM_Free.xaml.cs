@@ -617,7 +617,7 @@ public partial class LLM_Free : ContentPage
         AIWebView.Navigated += handler;
         AIWebView.Source = new HtmlWebViewSource
         {
-            Html = @"<html><head><meta name='viewport' content='width=device-width, initial-scale=1.0' /></head><body style='background-color: #f5f5f5;'></body></html>"
+            Html = GetInitialHtml()
         };
 
         using (cancellationToken.Register(() => tcs.TrySetCanceled()))

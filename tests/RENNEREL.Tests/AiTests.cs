@@ -67,6 +67,20 @@ public class AiTests
     }
 
     [Fact]
+    public async Task FreeAnswerKeepsTheFormulaAndDiagramPage()
+    {
+        var host = await OpenAi();
+        host.Answer("工程力学与结构分析");
+        await host.Tap("自由问答");
+        host.Type("InputEditor", "什么是弯矩？");
+        await host.Tap("AI智问");
+        Assert.True(await host.WaitFor(() => host.Screen().Contains("依据请求生成")), host.Screen());
+        var web = (Android.Webkit.WebView)host.CurrentPage.FindByName<WebView>("AIWebView").Handler.PlatformView;
+        Assert.Contains("mathjax@3/es5/tex-mml-chtml.js", web.Html);
+        Assert.Contains("mermaid@10.6.1/dist/mermaid.min.js", web.Html);
+    }
+
+    [Fact]
     public async Task FreeQuestionsCarryTheEarlierTurnAndTheCoursePrompt()
     {
         var host = await OpenAi();
