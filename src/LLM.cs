@@ -129,9 +129,7 @@ namespace RENNEREL
             else
             {
                 body.Add("model", LLM_Model[Index_LLM]);
-                // This key is capitalised "Temperature"; chat-completions APIs read lowercase
-                // "temperature", so the setting may be ignored.
-                body.Add("Temperature", 0.3);
+                body.Add("temperature", 0.3);
                 body.Add("stream", true); // 切换为流式模式
 
                 JArray message = new JArray();
@@ -251,7 +249,7 @@ namespace RENNEREL
                 else
                 {
                     body.Add("model", LLM_Model[Index_LLM]);
-                    body.Add("Temperature", 0.3);
+                    body.Add("temperature", 0.3);
                     body.Add("stream", false);
                     JArray message = new JArray();
                     JObject message1 = new JObject();

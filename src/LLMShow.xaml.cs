@@ -346,7 +346,7 @@ namespace RENNEREL
                 // The stream flag makes the service answer with incremental server-sent event
                 // chunks, which the reader loop below depends on.
                 requestBody.Add("model",LLM.LLM_Model[LLM.Index_LLM]);
-                requestBody.Add("Temperature", new JValue(0.3));
+                requestBody.Add("temperature", new JValue(0.3));
                 requestBody.Add("stream", true);
                 // The system message comes before the user message so that the role applies to the
                 // question.

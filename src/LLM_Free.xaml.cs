@@ -1054,8 +1054,7 @@ public partial class LLM_Free : ContentPage
            if(Class1.tel== "13900000000") { systemContent = systemContent_psychology; }
 
             json_input.Add("model", LLM.LLM_Model[LLM.Index_LLM]);
-            // The key is written as "Temperature" with a capital T and is sent exactly as written.
-            json_input.Add("Temperature", new JValue(0.3));
+            json_input.Add("temperature", new JValue(0.3));
             json_input.Add("stream", true);
 
             JArray messages = new JArray();
