@@ -1111,11 +1111,11 @@ public partial class LLM_Free : ContentPage
         using var responseStream = await response.Content.ReadAsStreamAsync();
         using var reader = new StreamReader(responseStream);
 
-        // Cancellation is checked only between lines; a ReadLineAsync already waiting on the
-        // network is not interrupted by the token.
+        // Cancellation is checked between lines, and a ReadLineAsync already waiting on the
+        // network ends with OperationCanceledException when the answer is stopped.
         while (!reader.EndOfStream && !cancellationToken.IsCancellationRequested)
         {
-            var line = await reader.ReadLineAsync();
+            var line = await reader.ReadLineAsync(cancellationToken);
             if (line?.StartsWith("data: ") == true)
             {
                 // Each stream line has the form "data: {json}"; the six characters of the "data: "
