@@ -36,6 +36,7 @@ namespace RENNEREL
             InitializeWebViewAsync()
             .ContinueWith(t =>
              {
+                 if (t.IsFaulted) DisplayAlert("错误", "加载失败: " + t.Exception.InnerException.Message, "确定");
              }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         /// <summary>
@@ -345,7 +346,7 @@ namespace RENNEREL
                 // The stream flag makes the service answer with incremental server-sent event
                 // chunks, which the reader loop below depends on.
                 requestBody.Add("model",LLM.LLM_Model[LLM.Index_LLM]);
-                requestBody.Add("Temperature", new JValue(0.3));
+                requestBody.Add("temperature", new JValue(0.3));
                 requestBody.Add("stream", true);
                 // The system message comes before the user message so that the role applies to the
                 // question.

@@ -617,7 +617,7 @@ public partial class LLM_Free : ContentPage
         AIWebView.Navigated += handler;
         AIWebView.Source = new HtmlWebViewSource
         {
-            Html = @"<html><head><meta name='viewport' content='width=device-width, initial-scale=1.0' /></head><body style='background-color: #f5f5f5;'></body></html>"
+            Html = GetInitialHtml()
         };
 
         using (cancellationToken.Register(() => tcs.TrySetCanceled()))
@@ -1054,8 +1054,7 @@ public partial class LLM_Free : ContentPage
            if(Class1.tel== "13900000000") { systemContent = systemContent_psychology; }
 
             json_input.Add("model", LLM.LLM_Model[LLM.Index_LLM]);
-            // The key is written as "Temperature" with a capital T and is sent exactly as written.
-            json_input.Add("Temperature", new JValue(0.3));
+            json_input.Add("temperature", new JValue(0.3));
             json_input.Add("stream", true);
 
             JArray messages = new JArray();
@@ -1112,11 +1111,11 @@ public partial class LLM_Free : ContentPage
         using var responseStream = await response.Content.ReadAsStreamAsync();
         using var reader = new StreamReader(responseStream);
 
-        // Cancellation is checked only between lines; a ReadLineAsync already waiting on the
-        // network is not interrupted by the token.
+        // Cancellation is checked between lines, and a ReadLineAsync already waiting on the
+        // network ends with OperationCanceledException when the answer is stopped.
         while (!reader.EndOfStream && !cancellationToken.IsCancellationRequested)
         {
-            var line = await reader.ReadLineAsync();
+            var line = await reader.ReadLineAsync(cancellationToken);
             if (line?.StartsWith("data: ") == true)
             {
                 // Each stream line has the form "data: {json}"; the six characters of the "data: "
