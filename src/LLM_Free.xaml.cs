@@ -534,6 +534,9 @@ public partial class LLM_Free : ContentPage
         if (!await WaitForWebViewReady(TimeSpan.FromSeconds(10)))
         {
             await DisplayAlert("提示", "WebView正在初始化，请稍后重试", "确定");
+            AskAIButton.Text = "AI智问";
+            AskAIButton.BackgroundColor = Color.FromArgb("#2196F3");
+            AskAIButton.FontSize = 16;
             return;
         }
 
