@@ -42,7 +42,7 @@ namespace RENNEREL
             {
                 return SKRect.Empty;
             }
-            linePaint = new() { Color = drawbrush.Color };
+            linePaint = new() { Color = drawbrush.Color, IsStroke = true };
             count = A.Length;
             width = 0;
             rootStartX = 0;
@@ -121,8 +121,8 @@ namespace RENNEREL
                 {
                     ch = A[pos - 1].ToString();
                     // "{#size#symbol}" forces a style code for one glyph. A size that fails to
-                    // parse, or lies outside (-1, 8), falls through to L0, and the '{' is then
-                    // styled as a plain character.
+                    // parse, or lies outside (-1, 8), or an empty symbol, falls through to L0, and
+                    // the '{' is then styled as a plain character.
                     if (ch == "{" && pos < count)
                     {
                         for (int close = pos + 1; close <= count; close++)
@@ -144,7 +144,7 @@ namespace RENNEREL
                                     {
                                         string sizeText = A.Substring(pos + 1, sep - (pos + 1) - 1);
                                         float size;
-                                        if (!float.TryParse(sizeText, out size) || !(size > -1) || !(size < 8))
+                                        if (!float.TryParse(sizeText, out size) || !(size > -1) || !(size < 8) || sep + 1 == close)
                                         {
                                             goto L0;
                                         }
@@ -152,7 +152,7 @@ namespace RENNEREL
                                         // further characters inside the braces are dropped. pos
                                         // then jumps to the closing brace, so the whole group uses
                                         // just one pair.
-                                        string symbol = A.Substring(sep + 1, close - sep - 1);
+                                        string symbol = A.Substring(sep, close - sep - 1);
                                         Array.Resize(ref tokens, tokens.Length + 2);
                                         tokens[tokens.Length - 2] = sizeText;
                                         tokens[tokens.Length - 1] = symbol[0].ToString();
@@ -204,10 +204,10 @@ namespace RENNEREL
                             tokens[tokens.Length - 2] = "0";
                             tokens[tokens.Length - 1] = ch;
                         }
-                        else if (ch == "^")
+                        else if (ch == "^" && pos < count)
                         {
                             // '^' consumes the next character and styles it 7. A '^' at the very
-                            // end of the string reads past the end and throws.
+                            // end of the string has nothing to raise and is drawn as a plain glyph.
                             pos++;
                             ch = A[pos - 1].ToString();
                             Array.Resize(ref tokens, tokens.Length + 2);
@@ -227,22 +227,20 @@ namespace RENNEREL
                             tokens[tokens.Length - 1] = ch;
                             // Records the root's token index. The bar drawn later runs from this
                             // glyph to the pair marked by '~'.
-                            rootIndex = tokens.Length - 1;
+                            rootIndex = tokens.Length - 2;
                         }
                         else if (ch == "~")
                         {
                             // '~' adds no glyph; it marks the pair written just before it (the
                             // index of that pair's style slot) as the end of the root bar. If no
                             // '~' follows a root, barEndX stays 0 and the bar runs back to x = 0.
-                            barEndIndex = tokens.Length - 3;
+                            barEndIndex = tokens.Length - 2;
                         }
                         else if (ch == "$")
                         {
-                            // '$' adds no glyph and points at the glyph index of the previous
-                            // pair, not its style index. The drawing loop compares it with odd
-                            // style indices, so the mark only fires when that value happens to be
-                            // odd.
-                            markIndex = tokens.Length - 1;
+                            // '$' adds no glyph; it marks the pair written just before it (the
+                            // index of that pair's style slot), which the mark line is drawn over.
+                            markIndex = tokens.Length - 2;
                         }
                         else
                         {
@@ -583,8 +581,8 @@ namespace RENNEREL
 
             // Measuring pass. Each glyph is passed its neighbours' styles, with "-1" standing for
             // no neighbour at either end. This pass only accumulates width into a path that is
-            // never drawn.
-            for (pos = 1; pos <= tokens.Length - 1; pos += 2)
+            // never drawn. A last style code with no glyph after it (token form) is skipped.
+            for (pos = 1; pos < tokens.Length - 1; pos += 2)
             {
                 origin = P;
                 origin.X += width;
@@ -640,7 +638,7 @@ namespace RENNEREL
             // The width is reset so the drawing pass measures again from the shifted anchor. This
             // pass must repeat the measuring call pattern exactly so that both widths agree.
             width = 0;
-            for (pos = 1; pos <= tokens.Length - 1; pos += 2)
+            for (pos = 1; pos < tokens.Length - 1; pos += 2)
             {
                 origin = P;
                 origin.X += width;
@@ -681,22 +679,21 @@ namespace RENNEREL
                 }
             }
             // The root bar sits 1.95·H above the adjusted anchor, and the mark line 1.75·H above
-            // it. Both are built with LineTo on one path, so the mark segment links to the end of
-            // the root bar.
+            // it. Each starts its own contour on the one path, so neither links to the other.
             if (rootIndex > 0)
             {
                 rootStart.X = rootStartX + 0.2f * H;
                 rootEnd.X = barEndX;
                 rootStart.Y += offsetY - 1.95f * H;
                 rootEnd.Y += offsetY - 1.95f * H;
-                linePath.LineTo(rootStart.X, rootStart.Y);
+                linePath.MoveTo(rootStart.X, rootStart.Y);
                 linePath.LineTo(rootEnd.X, rootEnd.Y);
             }
             if (markIndex > 0)
             {
                 markStart.Y += offsetY - 1.75f * H;
                 markEnd.Y += offsetY - 1.75f * H;
-                linePath.LineTo(markStart.X, markStart.Y);
+                linePath.MoveTo(markStart.X, markStart.Y);
                 linePath.LineTo(markEnd.X, markEnd.Y);
             }
             extraPath = new();
@@ -712,7 +709,7 @@ namespace RENNEREL
                     skPath.AddPath(textPath);
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
-                    GG.DrawRect(rectangle, new() { Color = SKColors.Black,  StrokeWidth = 0.25f, PathEffect = SKPathEffect.CreateDash(new float[] { 4f, 4f }, 0) });
+                    GG.DrawRect(rectangle, new() { Color = SKColors.Black, IsStroke = true, StrokeWidth = 0.25f, PathEffect = SKPathEffect.CreateDash(new float[] { 4f, 4f }, 0) });
                     skPath.Dispose();
                     break;
                 case 2:
@@ -732,8 +729,8 @@ namespace RENNEREL
                     skPath.Dispose();
                     break;
             }
-            // linePaint copies only the brush colour, so the bars use default stroke settings
-            // whatever the text brush has.
+            // linePaint copies only the brush colour and strokes, so the bars use the default
+            // stroke width whatever the text brush has.
             GG.DrawPath(textPath, drawbrush);
             GG.DrawPath(linePath, linePaint);
             GG.DrawPath(extraPath, new() { Color = SKColors.Blue, StrokeWidth = 0.25f });

@@ -94,4 +94,45 @@ public class ModelTests
         foreach (var p in Class1.P_XY.Skip(1))
             Assert.Equal(p.Y, Class1.ARC_abc[1] * p.X * p.X + Class1.ARC_abc[2] * p.X + Class1.ARC_abc[3], 6);
     }
+    static SKBitmap DrawLabel(string a, int wrt = 0)
+    {
+        var bmp = new SKBitmap(200, 100);
+        using var canvas = new SKCanvas(bmp);
+        using var paint = new SKPaint { Color = SKColors.Black };
+        canvas.Clear(SKColors.White);
+        P.Draw_st(canvas, paint, 12, 0, 1, a, new SKPoint(100, 60), wrt);
+        return bmp;
+    }
+
+    static int Ink(SKBitmap b, int x0, int y0, int x1, int y1) =>
+        Enumerable.Range(x0, x1 - x0).Sum(x => Enumerable.Range(y0, y1 - y0).Count(y => b.GetPixel(x, y) != SKColors.White));
+
+    [Fact]
+    public void RootBarMarkLineAndFrameAreStrokedInPlace()
+    {
+        // "√2~FP/2" is what OUTPUT_SQR gives for √2/2·FP; "M$" is M with a bar. Drawn at (100, 60), left-aligned.
+        foreach (var a in new[] { "√2~FP/2", "M$" })
+        {
+            using var b = DrawLabel(a);
+            Assert.Equal(0, Ink(b, 0, 0, 98, 100));
+            Assert.True(Ink(b, 100, 36, 140, 47) > 0, a);
+        }
+        // Frame mode 1 outlines the text (dashed); a filled box would add some 100 pixels around an X.
+        using var framed = DrawLabel("X", 1);
+        using var plain = DrawLabel("X");
+        Assert.InRange(Ink(framed, 0, 0, 200, 100) - Ink(plain, 0, 0, 200, 100), 1, 60);
+    }
+
+    [Fact]
+    public void BracedSymbolTrailingCaretAndUnpairedTokenDraw()
+    {
+        using var braced = DrawLabel("{#2#X}");
+        using var plain = DrawLabel("X");
+        Assert.Equal(plain.Pixels, braced.Pixels);
+        foreach (var a in new[] { "{#2#}", "l^", "#2Z5" })
+        {
+            using var b = DrawLabel(a);
+            Assert.True(Ink(b, 98, 40, 200, 80) > 0, a);
+        }
+    }
 }
