@@ -709,7 +709,9 @@ namespace RENNEREL
                     skPath.AddPath(textPath);
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
-                    GG.DrawRect(rectangle, new() { Color = SKColors.Black, IsStroke = true, StrokeWidth = 0.25f, PathEffect = SKPathEffect.CreateDash(new float[] { 4f, 4f }, 0) });
+                    using (var dash = SKPathEffect.CreateDash(new float[] { 4f, 4f }, 0))
+                    using (var framePaint = new SKPaint { Color = SKColors.Black, IsStroke = true, StrokeWidth = 0.25f, PathEffect = dash })
+                        GG.DrawRect(rectangle, framePaint);
                     skPath.Dispose();
                     break;
                 case 2:
@@ -717,7 +719,8 @@ namespace RENNEREL
                     skPath.AddPath(textPath);
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
-                    GG.DrawRect(rectangle, new() { Color = SKColors.SkyBlue.WithAlpha((byte)100), IsStroke = false });
+                    using (var fillPaint = new SKPaint { Color = SKColors.SkyBlue.WithAlpha((byte)100), IsStroke = false })
+                        GG.DrawRect(rectangle, fillPaint);
                     skPath.Dispose();
                     break;
                 case 3:
@@ -725,7 +728,8 @@ namespace RENNEREL
                     skPath.AddPath(textPath);
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
-                    GG.DrawRect(rectangle, new() { Color = bCr.WithAlpha((byte)180), IsStroke = false });
+                    using (var fillPaint = new SKPaint { Color = bCr.WithAlpha((byte)180), IsStroke = false })
+                        GG.DrawRect(rectangle, fillPaint);
                     skPath.Dispose();
                     break;
             }
@@ -733,7 +737,8 @@ namespace RENNEREL
             // stroke width whatever the text brush has.
             GG.DrawPath(textPath, drawbrush);
             GG.DrawPath(linePath, linePaint);
-            GG.DrawPath(extraPath, new() { Color = SKColors.Blue, StrokeWidth = 0.25f });
+            using (var extraPaint = new SKPaint { Color = SKColors.Blue, StrokeWidth = 0.25f })
+                GG.DrawPath(extraPath, extraPaint);
 
             // Only this width is stored for later layout; callers cannot get it from the return
             // value.

@@ -217,8 +217,12 @@ namespace RENNEREL
                 // GetTextPath draws the glyphs of SS at the shifted baseline P, and the result is
                 // appended to PAT, so PAT accumulates every character passed in with the same
                 // path.
-                PAT.AddPath(textPaint.GetTextPath(SS, P.X, P.Y));
+                using var glyphPath = textPaint.GetTextPath(SS, P.X, P.Y);
+                PAT.AddPath(glyphPath);
             }
+            // The typeface is the font manager's shared one (the same object for the same family and
+            // style), so only the font is released here.
+            font.Dispose();
             if (SS == " ")
             {
                 // W is measured from PAT.Bounds, the box of the whole accumulated path, not just
