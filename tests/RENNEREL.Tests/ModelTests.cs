@@ -94,6 +94,7 @@ public class ModelTests
         foreach (var p in Class1.P_XY.Skip(1))
             Assert.Equal(p.Y, Class1.ARC_abc[1] * p.X * p.X + Class1.ARC_abc[2] * p.X + Class1.ARC_abc[3], 6);
     }
+
     static SKBitmap DrawLabel(string a, int wrt = 0)
     {
         var bmp = new SKBitmap(200, 100);
