@@ -386,8 +386,8 @@ namespace RENNEREL
             Plot_load_char(F, ref STRW, ref Lo);
             // The arrow count is the arc length divided by 12, truncated. For example, R = 100 and
             // D1 = 90 give about 157 / 12, which is 13 gaps and therefore 14 arrows. A short arc
-            // is clamped to one gap.
-            n = (int)((float)(2 * Math.PI * R * D1 / 360d) / 12f);
+            // is clamped to one gap. A negative D1 sweeps the other way over the same count.
+            n = (int)((float)(2 * Math.PI * R * Math.Abs(D1) / 360d) / 12f);
             if (n == 0) n = 1;
             if ((NQM_flag == -1) & Class1.Unit_flag) STRW = STRW + "kN/m";
             bool flag = true;
@@ -494,7 +494,8 @@ namespace RENNEREL
 
         /// <summary>
         /// Converts a unit vector (sin, cos) to an angle in [0, 360) degrees. Axis-aligned inputs
-        /// are caught first so that Atan never divides by a zero si.
+        /// are caught first; a zero si left over (co not exactly ±1) gives Atan(±∞) and is kept on
+        /// the x axis by the "si >= 0" and "co >= 0" tests.
         /// </summary>
         public static void sico_alph_arc(float si, float co,ref float alph)
         {
@@ -519,9 +520,9 @@ namespace RENNEREL
                 // Atan(co/si) gives the angle from the y axis. It is mapped into the quadrant
                 // given by the signs of co and si.
                 alph = (float)Math.Abs(Math.Atan(co / si) * 180d / 3.141592653589793d);
-                if ((co > 0) & (si > 0))//第1象限
+                if ((co > 0) & (si >= 0))//第1象限
                     alph = 90 - alph;
-                else if ((co > 0) & (si < 0))//第4象限
+                else if ((co >= 0) & (si < 0))//第4象限
                     alph = 270 + alph;
                 else if ((co < 0) & (si < 0))//第3象限
                     alph = 270 - alph;

@@ -243,9 +243,9 @@ namespace RENNEREL
                     {
                         SQ[0] = 1;
                         SQ[1] = 1;
-                        // When the square cannot be split, the radicand is the cast square of A
-                        // with coefficient 1.
-                        SQ[2] = (int)A;
+                        // When the square cannot be split, the radicand is the integer square
+                        // PART[0] with coefficient 1.
+                        SQ[2] = PART[0];
                     }
                 }
                 else //分母不为1的情况

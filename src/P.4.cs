@@ -154,18 +154,18 @@ namespace RENNEREL
 				{
 					if (Sn[1, i2] < 0 && Sn[2, i2] == 0 && Sn[3, i2] == 0)
 					{
-						// When the model has width, a node on X_max gets cosine 1; eps is the
-						// tolerance on that match.
+						// When the model has width, a node on X_max gets the direction (0, 1);
+						// eps is the tolerance on that match.
 						if (X_max > X_min + 0.001)
 						{
-							if (Math.Abs(PPP[NNN].X - X_max) < eps) co = 1.0;
+							if (Math.Abs(PPP[NNN].X - X_max) < eps) { si = 0.0; co = 1.0; }
 						}
 					}
 					else if (Sn[1, i2] < 0 && Sn[2, i2] < 0 && Sn[3, i2] == 0)
 					{
 						if (X_max > X_min + 0.001)
 						{
-							if (Math.Abs(PPP[NNN].X - X_max) < eps) co = 1.0;
+							if (Math.Abs(PPP[NNN].X - X_max) < eps) { si = 0.0; co = 1.0; }
 						}
 						// P_XY[NNN] is read here and then used for the node position when testing
 						// the probe segments below.
@@ -319,7 +319,7 @@ namespace RENNEREL
 					case 0:
 						PC.X = X;
 						PC.Y = Y + 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
 						// Ground line is 16 units from the node; the two links meet it 7 units
 						// either side of centre.
 						canvas.DrawLine(X - 13, Y + 16, X + 13, Y + 16, sKPaint);      //  down line
@@ -390,7 +390,7 @@ namespace RENNEREL
 					case 1:
 						PC.X = X - 16;
 						PC.Y = Y;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
 						canvas.DrawLine(X - 13, Y + 7, X - 3, Y, sKPaint);
 						canvas.DrawLine(X - 13, Y - 7, X - 3, Y, sKPaint);
 						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
@@ -459,7 +459,7 @@ namespace RENNEREL
 					case 2:
 						PC.X = X + 16;
 						PC.Y = Y;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(-1, 0));
 						canvas.DrawLine(X + 13, Y + 7, X + 3, Y, sKPaint);
 						canvas.DrawLine(X + 13, Y - 7, X + 3, Y, sKPaint);
 						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, sKPaint);
@@ -653,7 +653,7 @@ namespace RENNEREL
 						// X moves by Dx first, so the ground, the spring and both joints follow
 						// the offset position.
 						X -= (float)Dx; PC.X = X; PC.X = X - 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
 
 						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
 						pN = PC;
@@ -683,7 +683,7 @@ namespace RENNEREL
 						X += (float)Dx;
 						PC.X = X;
 						PC.X = X + 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(-1, 0));
 
 						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, sKPaint);
 						pN = PC;

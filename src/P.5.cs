@@ -191,7 +191,7 @@ namespace RENNEREL
                             // ●
                             if (Flag_deformation == 0)
                             {
-                                if (Tr) draw_1bar_joint(G, Ni, Nj, true);
+                                if (Tr) draw_1bar_joint(G, Ni, Nj, false);
                             }
                         }// |
                         else if (GET_N_ARRAY(CODE_DISP_NOD[3, m], NMAT).Length - 1 == 1)

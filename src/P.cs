@@ -356,9 +356,9 @@ namespace RENNEREL
             T_Back_xylaph(sender);
 
             // The label frame is re-rotated to the member angle after the arc frame is undone.
-            // With several members it is reset to 0, so the text stays horizontal.
-            sico_alph(Class1.Ele[nums[1]].c[0], Class1.Ele[nums[1]].c[1], ref beta);
-            if (nums.Length > 1) beta = 0;
+            // With no member or several members it is reset to 0, so the text stays horizontal.
+            if (nums.Length == 2) sico_alph(Class1.Ele[nums[1]].c[0], Class1.Ele[nums[1]].c[1], ref beta);
+            else beta = 0;
 
             T_to_xylaph(sender, x0, y0, beta);
             // The unit is appended only for Joint_minMoment with units on, and never for boundary
@@ -371,7 +371,7 @@ namespace RENNEREL
                 if (Flag == 1)
                 {
                     if (is_bianjie)
-                        plot_Text(sender, (float)(-32 * Math.Cos(sign0)), (float)(32 * Math.Sin(sign0)),
+                        plot_Text(sender, (float)(-32 * Math.Cos(sign0 * Math.PI / 180)), (float)(32 * Math.Sin(sign0 * Math.PI / 180)),
                             sXY, 12, 0, 1, s_pen.Color, 1, 1, 0);
                     else
                     {
@@ -384,7 +384,7 @@ namespace RENNEREL
                 else
                 {
                     if (is_bianjie)
-                        plot_Text(sender, (float)(-32 * Math.Cos(sign0)), (float)(32 * Math.Sin(sign0)),
+                        plot_Text(sender, (float)(-32 * Math.Cos(sign0 * Math.PI / 180)), (float)(32 * Math.Sin(sign0 * Math.PI / 180)),
                             sXY, 12, 0, 1, s_pen.Color, 1, 1, 0);
                     else
                     {

@@ -36,6 +36,76 @@ public class ModelTests
     }
 
     [Fact]
+    public void DrawingHelpersGiveAnglesRootsAndSupportDirections()
+    {
+        // A point level with (or straight below) the circle centre whose cosine (sine) is not exactly ±1.
+        float a = -1, b = -1;
+        P.sico_alph_arc(0f, 0.9999998f, ref a);
+        P.sico_alph_arc(-0.9999998f, 0f, ref b);
+        Assert.Equal((0f, 270f), (a, b));
+        // √3 squares to 2.9999999999999996.
+        int[] sq = new int[3];
+        Assert.True(P.Dec_SQRT(Math.Sqrt(3), ref sq));
+        Assert.Equal(new[] { 1, 1, 3 }, sq);
+        // A roller on the right edge at the end of an inclined member points along +x.
+        Model("0,0,0,0,0,0\n1,2,2,0,0\n0,0\n4,-3\n1,2,1,1\n1,-1,-1,-1\n2,-1,0,0");
+        int t = 0, ori = 0; double si = 1, co = 0;
+        P.FIND_SUP_attri(2, ref t, ref si, ref co, ref ori);
+        Assert.Equal((0.0, 1.0), (si, co));
+    }
+
+    [Fact]
+    public void ArcLoadsLinksAndSpringSupportsDrawTheirSymbols()
+    {
+        // An arc load swept clockwise (negative sweep) still gets its arrows.
+        using (var bmp = new SKBitmap(200, 200))
+        using (var c = new SKCanvas(bmp))
+        {
+            c.Clear(SKColors.White);
+            P.draw_q_R(c, 100, 100, 50, 90, -90, 10, 0);
+            Assert.True(bmp.Pixels.Count(p => p == SKColors.Red) > 50);
+        }
+        // Node 3 (at 200, 200) shares only node 2's y: a vertical link, its hinges above and below the node.
+        using (var bmp = Model("0,0,0,0,0,0\n2,4,3,0,0\n0,0\n4,0\n4,0\n8,0\n1,2,1,1\n3,4,1,1\n1,-1,-1,-1\n4,-1,-1,-1\n3,0,2,0"))
+            Assert.Contains(Enumerable.Range(206, 6), y => IsRed(bmp.GetPixel(200, y)));
+        // A horizontal spring at node 2 (330, 200): its ground is a wall 16 to the right, hatched on its right.
+        using (var bmp = Model("0,0,0,0,0,0\n1,2,2,0,0\n0,0\n4,0\n1,2,1,1\n1,-1,-1,-1\n2,-2,0,0,1,0,0"))
+        {
+            Assert.Contains(Enumerable.Range(185, 30), y => bmp.GetPixel(350, y) != SKColors.White);
+            Assert.DoesNotContain(Enumerable.Range(355, 45), x => Enumerable.Range(0, 400).Any(y => bmp.GetPixel(x, y) != SKColors.White));
+        }
+    }
+
+    [Fact]
+    public void JointMomentLabelsFollowTheirMember()
+    {
+        // A moment at a truss node, where no member with EI ≠ 0 meets.
+        Model("0,0,0,0,0,0\n2,3,2,1,0\n0,0\n4,0\n2,-3\n1,3,0,1\n2,3,0,1\n1,-1,-1,0\n2,0,-1,0\n3,3,10").Dispose();
+        // A moment at the top of a column (node 2 at 200, 70): the label is turned along the column, to its left.
+        using (var bmp = Model("0,0,0,0,0,0\n1,2,1,1,0\n0,0\n0,-4\n1,2,1,1\n1,-1,-1,0\n2,3,10"))
+            Assert.Equal((true, false), (RedLeftOf(bmp, 183), RedRightOf(bmp, 216)));
+        // A moment at a fixed column foot (node 1 at 200, 330): the label sits 32 left of the point 10 below it.
+        using (var bmp = Model("0,0,0,0,0,0\n1,2,1,1,0\n0,0\n0,-4\n1,2,1,1\n1,-1,-1,-1\n1,3,10"))
+            Assert.True(RedLeftOf(bmp, 180));
+    }
+
+    static SKBitmap Model(string text)
+    {
+        Class1.OPen_txt_file(text);
+        var bmp = new SKBitmap(400, 400);
+        using var c = new SKCanvas(bmp);
+        c.Clear(SKColors.White);
+        P.S_W = P.S_H = 400;
+        P.plot_area(c);
+        P.Plot_BG(c, 1, 1, 1, 1);
+        return bmp;
+    }
+
+    static bool IsRed(SKColor p) => p.Red > 200 && p.Green < 100 && p.Blue < 100;
+    static bool RedLeftOf(SKBitmap bmp, int x) => Enumerable.Range(0, x).Any(i => Enumerable.Range(0, 400).Any(y => IsRed(bmp.GetPixel(i, y))));
+    static bool RedRightOf(SKBitmap bmp, int x) => Enumerable.Range(x, 400 - x).Any(i => Enumerable.Range(0, 400).Any(y => IsRed(bmp.GetPixel(i, y))));
+
+    [Fact]
     public void SymbolicTokensGiveCoefficientSymbolAndPowerOfLength()
     {
         Class1.OPen_txt_file("0,0,10,0,0,0\n1,2,2,1,2\n0,0\n2*l,0\n1,2,1,-1\n1,-1,-1,0\n2,0,-1,0\n2,3,q*l*l\n1,0,1*q/l\n1,4,-.5*q*l,0.75\n4");
