@@ -636,7 +636,7 @@ namespace RENNEREL
       else
       {
         SKPath gra_2 = new SKPath();
-        SKPaint gra_1 = new SKPaint
+        using SKPaint gra_1 = new SKPaint
         {
           Color = eCr,
           IsStroke = true,
@@ -647,6 +647,7 @@ namespace RENNEREL
         for (int i = 1; i <= Class1.N_ele; i++)
         {
           gra_1.StrokeWidth = 3;
+          gra_2.Dispose();
           gra_2 = new SKPath();
 
           // Members with SUP_add == 1 are never drawn as lines.

@@ -431,7 +431,7 @@ namespace RENNEREL
         public static void plot_Text(SKCanvas sender, float x, float y, string A, int size,float si,float co, SKColor color1,
             int align = 1, int V_algn = 1, int Fnt = 0)
         {
-            SKPaint paint = new SKPaint
+            using SKPaint paint = new SKPaint
             {
                 Color = color1,
                 IsAntialias = true,
@@ -480,15 +480,17 @@ namespace RENNEREL
             sico_alph_arc(Vector[0], Vector[1], ref al[2]);
             // The angles are shifted so they run monotonically from al[0] through al[1] to al[2],
             // even when the arc crosses 0 degrees. For example, 300, 350 and 20 become 300, 350
-            // and 380, which makes the differences usable as sweep angles.
+            // and 380, and 20, 350 and 300 become 380, 350 and 300, which makes the differences
+            // usable as sweep angles.
             if (al[1] > al[0] && (al[2] < al[1]))
             {
-                al[2] = al[2] + 360;
+                if (al[2] < al[0]) al[2] = al[2] + 360;
+                else al[0] = al[0] + 360;
             }
             else if (al[1] < al[0] && (al[2] > al[1]))
             {
-                al[0] = al[0] + 360;
-                al[1] = al[1] + 360;
+                if (al[2] > al[0]) { al[0] = al[0] + 360; al[1] = al[1] + 360; }
+                else { al[1] = al[1] + 360; al[2] = al[2] + 360; }
             }
         }
 
@@ -594,8 +596,8 @@ namespace RENNEREL
             }
             else 
             {
-                // On this early return, paint1 is disposed but paint is not.
                 paint1.Dispose();
+                paint.Dispose();
                 return;
             }
             ON3.X = (float)x2;
@@ -920,9 +922,9 @@ namespace RENNEREL
                 Plot_load_char(F2, ref STR, ref Lo);//置数
                 if ((NQM_flag == -1) & Class1.Unit_flag) STR = STR + "kN/m";
                 
-                // After the loop, s equals LL, so the end label sits 6 units inside the far end.
-                // It uses yy, the start height, rather than yc.
-                plot_Text(sender, (float)(s - 6), (float)(yy + Math.Sign(yy) * 5), STR, 10, 0, 1, paint1.Color, 1, 1, 0);
+                // After the loop, s equals LL, so the end label sits 6 units inside the far end,
+                // beside the end ordinate yc.
+                plot_Text(sender, (float)(s - 6), (float)(yc + Math.Sign(yc) * 5), STR, 10, 0, 1, paint1.Color, 1, 1, 0);
             }
             T_Back_xylaph(sender);
             paint1.Dispose();

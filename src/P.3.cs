@@ -651,7 +651,7 @@ namespace RENNEREL
                     {
                         // A numerator of 1 is left out in front of the symbol. Example: 1·q/2
                         // prints as "q/2".
-                        if (EQ(vvP[0], 1))
+                        if (EQ(Math.Abs(vvP[0]), 1))
                         {
                             vv = Class1.PARA_CHAR[4] + vv;
                         }

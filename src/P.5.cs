@@ -226,10 +226,8 @@ namespace RENNEREL
                                 }
                             }
                             // 带弹塑性接头那个 ●
-                            if (Joi[m].ela > 0)
+                            if (Tr && Joi[m].ela > 0)
                             {
-                                // The spring symbol is drawn whenever Joi[m].ela > 0, with no
-                                // check of Tr, so it appears even when Tr is false.
                                 draw_Elastic(PPP[m].X, PPP[m].Y, G, m);
                             }
                         }
@@ -547,6 +545,7 @@ namespace RENNEREL
             // with fewer than 100 nodes.
             if (Type_STR != 13 && Flag_deformation != 1 && Tr && N_nod < 100)
             {
+                using SKPaint stub = new SKPaint { StrokeWidth = 3, Color = SKColors.Blue };
                 for (int i = 1; i <= N_nod; i++)
                 {
                     // 对未约束的节点应用小线
@@ -569,7 +568,7 @@ namespace RENNEREL
                                         G.DrawLine(PPP[i], new SKPoint(
                                             (float)(PPP[i].X + 5f * (P_XY[n].X - P_XY[i].X) / Ele[ele[k]].L),
                                             (float)(PPP[i].Y + 5f * (P_XY[n].Y - P_XY[i].Y) / Ele[ele[k]].L)),
-                                            new SKPaint { StrokeWidth = 3, Color = SKColors.Blue });
+                                            stub);
                                     }
                                     else
                                     {
@@ -583,7 +582,7 @@ namespace RENNEREL
                                             G.DrawLine(PPP[i], new SKPoint(
                                                 (float)(PPP[i].X + 7f * (PPP[n].X - PPP[i].X) / lenG),
                                                 (float)(PPP[i].Y + 7f * (PPP[n].Y - PPP[i].Y) / lenG)),
-                                                new SKPaint { StrokeWidth = 3, Color = SKColors.Blue });
+                                                stub);
                                         }
                                     }
                                 }

@@ -371,8 +371,7 @@ namespace RENNEREL
             G.Save();
             G.Translate(x, y);
             G.RotateDegrees(Angle);
-            // This paint is not disposed here, unlike the other paints in this file.
-            SKPaint CCC = new SKPaint
+            using SKPaint CCC = new SKPaint
             {
                 Color = bCr,
                 IsStroke = true,
