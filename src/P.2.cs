@@ -386,8 +386,8 @@ namespace RENNEREL
             Plot_load_char(F, ref STRW, ref Lo);
             // The arrow count is the arc length divided by 12, truncated. For example, R = 100 and
             // D1 = 90 give about 157 / 12, which is 13 gaps and therefore 14 arrows. A short arc
-            // is clamped to one gap.
-            n = (int)((float)(2 * Math.PI * R * D1 / 360d) / 12f);
+            // is clamped to one gap. A negative D1 sweeps the other way over the same count.
+            n = (int)((float)(2 * Math.PI * R * Math.Abs(D1) / 360d) / 12f);
             if (n == 0) n = 1;
             if ((NQM_flag == -1) & Class1.Unit_flag) STRW = STRW + "kN/m";
             bool flag = true;
@@ -431,7 +431,7 @@ namespace RENNEREL
         public static void plot_Text(SKCanvas sender, float x, float y, string A, int size,float si,float co, SKColor color1,
             int align = 1, int V_algn = 1, int Fnt = 0)
         {
-            SKPaint paint = new SKPaint
+            using SKPaint paint = new SKPaint
             {
                 Color = color1,
                 IsAntialias = true,
@@ -480,21 +480,24 @@ namespace RENNEREL
             sico_alph_arc(Vector[0], Vector[1], ref al[2]);
             // The angles are shifted so they run monotonically from al[0] through al[1] to al[2],
             // even when the arc crosses 0 degrees. For example, 300, 350 and 20 become 300, 350
-            // and 380, which makes the differences usable as sweep angles.
+            // and 380, and 20, 350 and 300 become 380, 350 and 300, which makes the differences
+            // usable as sweep angles.
             if (al[1] > al[0] && (al[2] < al[1]))
             {
-                al[2] = al[2] + 360;
+                if (al[2] < al[0]) al[2] = al[2] + 360;
+                else al[0] = al[0] + 360;
             }
             else if (al[1] < al[0] && (al[2] > al[1]))
             {
-                al[0] = al[0] + 360;
-                al[1] = al[1] + 360;
+                if (al[2] > al[0]) { al[0] = al[0] + 360; al[1] = al[1] + 360; }
+                else { al[1] = al[1] + 360; al[2] = al[2] + 360; }
             }
         }
 
         /// <summary>
         /// Converts a unit vector (sin, cos) to an angle in [0, 360) degrees. Axis-aligned inputs
-        /// are caught first so that Atan never divides by a zero si.
+        /// are caught first; a zero si left over (co not exactly ±1) gives Atan(±∞) and is kept on
+        /// the x axis by the "si >= 0" and "co >= 0" tests.
         /// </summary>
         public static void sico_alph_arc(float si, float co,ref float alph)
         {
@@ -519,9 +522,9 @@ namespace RENNEREL
                 // Atan(co/si) gives the angle from the y axis. It is mapped into the quadrant
                 // given by the signs of co and si.
                 alph = (float)Math.Abs(Math.Atan(co / si) * 180d / 3.141592653589793d);
-                if ((co > 0) & (si > 0))//第1象限
+                if ((co > 0) & (si >= 0))//第1象限
                     alph = 90 - alph;
-                else if ((co > 0) & (si < 0))//第4象限
+                else if ((co >= 0) & (si < 0))//第4象限
                     alph = 270 + alph;
                 else if ((co < 0) & (si < 0))//第3象限
                     alph = 270 - alph;
@@ -593,8 +596,8 @@ namespace RENNEREL
             }
             else 
             {
-                // On this early return, paint1 is disposed but paint is not.
                 paint1.Dispose();
+                paint.Dispose();
                 return;
             }
             ON3.X = (float)x2;
@@ -919,9 +922,9 @@ namespace RENNEREL
                 Plot_load_char(F2, ref STR, ref Lo);//置数
                 if ((NQM_flag == -1) & Class1.Unit_flag) STR = STR + "kN/m";
                 
-                // After the loop, s equals LL, so the end label sits 6 units inside the far end.
-                // It uses yy, the start height, rather than yc.
-                plot_Text(sender, (float)(s - 6), (float)(yy + Math.Sign(yy) * 5), STR, 10, 0, 1, paint1.Color, 1, 1, 0);
+                // After the loop, s equals LL, so the end label sits 6 units inside the far end,
+                // beside the end ordinate yc.
+                plot_Text(sender, (float)(s - 6), (float)(yc + Math.Sign(yc) * 5), STR, 10, 0, 1, paint1.Color, 1, 1, 0);
             }
             T_Back_xylaph(sender);
             paint1.Dispose();

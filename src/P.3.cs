@@ -243,9 +243,9 @@ namespace RENNEREL
                     {
                         SQ[0] = 1;
                         SQ[1] = 1;
-                        // When the square cannot be split, the radicand is the cast square of A
-                        // with coefficient 1.
-                        SQ[2] = (int)A;
+                        // When the square cannot be split, the radicand is the integer square
+                        // PART[0] with coefficient 1.
+                        SQ[2] = PART[0];
                     }
                 }
                 else //分母不为1的情况
@@ -651,7 +651,7 @@ namespace RENNEREL
                     {
                         // A numerator of 1 is left out in front of the symbol. Example: 1·q/2
                         // prints as "q/2".
-                        if (EQ(vvP[0], 1))
+                        if (EQ(Math.Abs(vvP[0]), 1))
                         {
                             vv = Class1.PARA_CHAR[4] + vv;
                         }
