@@ -57,9 +57,9 @@ namespace RENNEREL
 
           if (Tr)
           {
-            // The base is drawn at sico_alph(a, b) minus 90 degrees.
+            // The base is drawn in the direction sico_alph(a, b).
             Draw_Sup_Base(canvas, Class1.PPP[Class1.Sn[0, i]],
-              (float)(sico_alph(a, b) - 90));
+              (float)sico_alph(a, b));
           }
         }
 

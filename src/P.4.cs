@@ -319,7 +319,7 @@ namespace RENNEREL
 					case 0:
 						PC.X = X;
 						PC.Y = Y + 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
 						// Ground line is 16 units from the node; the two links meet it 7 units
 						// either side of centre.
 						canvas.DrawLine(X - 13, Y + 16, X + 13, Y + 16, sKPaint);      //  down line
@@ -390,7 +390,7 @@ namespace RENNEREL
 					case 1:
 						PC.X = X - 16;
 						PC.Y = Y;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
 						canvas.DrawLine(X - 13, Y + 7, X - 3, Y, sKPaint);
 						canvas.DrawLine(X - 13, Y - 7, X - 3, Y, sKPaint);
 						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
@@ -459,7 +459,7 @@ namespace RENNEREL
 					case 2:
 						PC.X = X + 16;
 						PC.Y = Y;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(-1, 0));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
 						canvas.DrawLine(X + 13, Y + 7, X + 3, Y, sKPaint);
 						canvas.DrawLine(X + 13, Y - 7, X + 3, Y, sKPaint);
 						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, sKPaint);
@@ -559,7 +559,7 @@ namespace RENNEREL
 						PC.Y = Y + 16;
 						// The spring path from the ground back to the node is 5+2+2+2+5 = 16,
 						// matching the ground offset.
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
 						pN = PC;
 						pN.Y -= 5;
 						canvas.DrawLine(PC, pN, sKPaint);
@@ -591,7 +591,7 @@ namespace RENNEREL
 						break;
 					case 1:
 						PC.Y = Y - 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(-1, 0));
 						pN = PC;
 						pN.Y += 5;
 						canvas.DrawLine(PC, pN, sKPaint);
@@ -653,7 +653,7 @@ namespace RENNEREL
 						// X moves by Dx first, so the ground, the spring and both joints follow
 						// the offset position.
 						X -= (float)Dx; PC.X = X; PC.X = X - 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
 
 						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
 						pN = PC;
@@ -683,7 +683,7 @@ namespace RENNEREL
 						X += (float)Dx;
 						PC.X = X;
 						PC.X = X + 16;
-						Draw_Sup_Base(canvas, PC, (float)sico_alph(-1, 0));
+						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
 
 						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, sKPaint);
 						pN = PC;

@@ -136,13 +136,14 @@ namespace RENNEREL
             draw_Hinged(sender, p.X, p.Y, 4, (float)(d * co), (float)(d * si), 0);
         }
         /// <summary>
-        /// Hatched ground through p: the ground line runs along alph degrees and the hatching lies
-        /// on its alph + 90 side (0: hatching below, 180: above, 90: on the left, −90: on the right).
+        /// Hatched ground through p, lying in the direction alph degrees from the node (90: below,
+        /// 270: above, 180: on the left, 0: on the right): the ground line runs across that
+        /// direction and the hatching lies on its far side.
         /// </summary>
         public static void Draw_Sup_Base(SKCanvas sender, SKPoint p, float alph)
         {
             using SKPaint pen = new SKPaint { Color = sCr, IsStroke = true, IsAntialias = true, StrokeWidth = 2 };
-            T_to_xylaph(sender, p.X, p.Y, alph);
+            T_to_xylaph(sender, p.X, p.Y, alph - 90);
             sender.DrawLine(-13, 0, 13, 0, pen);
             pen.StrokeWidth = 1;
             for (float x = -8; x <= 13; x += 5) sender.DrawLine(x, 0, x - 5, 6, pen);
@@ -153,7 +154,7 @@ namespace RENNEREL
         {
             using SKPaint pen = new SKPaint { Color = sCr, IsStroke = true, IsAntialias = true, StrokeWidth = 2 };
             sender.DrawLine(x, y, x + dx, y + dy, pen);
-            Draw_Sup_Base(sender, new SKPoint(x + dx, y + dy), (float)sico_alph(dy, dx) - 90);
+            Draw_Sup_Base(sender, new SKPoint(x + dx, y + dy), (float)sico_alph(dy, dx));
             draw_joint(sender, new SKPoint(x + dx, y + dy));
             draw_joint(sender, new SKPoint(x, y));
         }
@@ -175,7 +176,7 @@ namespace RENNEREL
             using SKPaint pen = new SKPaint { Color = sCr, IsStroke = true, IsAntialias = true, StrokeWidth = 2 };
             sender.DrawLine(X, Y, X - 8, Y + 18, pen);
             sender.DrawLine(X, Y, X + 8, Y + 18, pen);
-            Draw_Sup_Base(sender, new SKPoint(X, Y + 18), 0);
+            Draw_Sup_Base(sender, new SKPoint(X, Y + 18), 90);
             draw_joint(sender, new SKPoint(X - 8, Y + 18));
             draw_joint(sender, new SKPoint(X + 8, Y + 18));
             draw_joint(sender, new SKPoint(X, Y));
@@ -188,7 +189,7 @@ namespace RENNEREL
             sender.DrawLine(p.X, p.Y - 7, p.X, p.Y + 7, pen);
             sender.DrawLine(p.X, p.Y - 7, p.X + s * 18, p.Y - 7, pen);
             sender.DrawLine(p.X, p.Y + 7, p.X + s * 18, p.Y + 7, pen);
-            Draw_Sup_Base(sender, new SKPoint(p.X + s * 18, p.Y), side == 0 ? 90 : -90);
+            Draw_Sup_Base(sender, new SKPoint(p.X + s * 18, p.Y), side == 0 ? 180 : 0);
         }
         /// <summary>Guided support sliding along x: two parallel vertical links to ground below (side 0) or above (side 1).</summary>
         public static void draw_V_OriSupport(SKCanvas sender, SKPoint p, int side)
@@ -198,7 +199,7 @@ namespace RENNEREL
             sender.DrawLine(p.X - 7, p.Y, p.X + 7, p.Y, pen);
             sender.DrawLine(p.X - 7, p.Y, p.X - 7, p.Y + s * 18, pen);
             sender.DrawLine(p.X + 7, p.Y, p.X + 7, p.Y + s * 18, pen);
-            Draw_Sup_Base(sender, new SKPoint(p.X, p.Y + s * 18), side == 0 ? 0 : 180);
+            Draw_Sup_Base(sender, new SKPoint(p.X, p.Y + s * 18), side == 0 ? 90 : 270);
         }
         /// <summary>Restraint of the rotation only: a hatched square about the node.</summary>
         public static void draw_R(SKCanvas sender, SKPoint p)

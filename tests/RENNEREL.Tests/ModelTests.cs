@@ -74,6 +74,9 @@ public class ModelTests
             Assert.Contains(Enumerable.Range(185, 30), y => bmp.GetPixel(350, y) != SKColors.White);
             Assert.DoesNotContain(Enumerable.Range(355, 45), x => Enumerable.Range(0, 400).Any(y => bmp.GetPixel(x, y) != SKColors.White));
         }
+        // A vertical spring at node 2: its ground 16 below the node, hatched below.
+        using (var bmp = Model("0,0,0,0,0,0\n1,2,2,0,0\n0,0\n4,0\n1,2,1,1\n1,-1,-1,-1\n2,0,-2,0,0,1,0"))
+            Assert.Contains(Enumerable.Range(318, 7), x => Enumerable.Range(218, 5).Any(y => bmp.GetPixel(x, y) != SKColors.White));
     }
 
     [Fact]
