@@ -71,12 +71,12 @@ public class ModelTests
         // A horizontal spring at node 2 (330, 200): its ground is a wall 16 to the right, hatched on its right.
         using (var bmp = Model("0,0,0,0,0,0\n1,2,2,0,0\n0,0\n4,0\n1,2,1,1\n1,-1,-1,-1\n2,-2,0,0,1,0,0"))
         {
-            Assert.Contains(Enumerable.Range(185, 30), y => bmp.GetPixel(350, y) != SKColors.White);
-            Assert.DoesNotContain(Enumerable.Range(355, 45), x => Enumerable.Range(0, 400).Any(y => bmp.GetPixel(x, y) != SKColors.White));
+            Assert.True(Ink(bmp, 350, 185, 351, 215) > 0);
+            Assert.Equal(0, Ink(bmp, 355, 0, 400, 400));
         }
         // A vertical spring at node 2: its ground 16 below the node, hatched below.
         using (var bmp = Model("0,0,0,0,0,0\n1,2,2,0,0\n0,0\n4,0\n1,2,1,1\n1,-1,-1,-1\n2,0,-2,0,0,1,0"))
-            Assert.Contains(Enumerable.Range(318, 7), x => Enumerable.Range(218, 5).Any(y => bmp.GetPixel(x, y) != SKColors.White));
+            Assert.True(Ink(bmp, 318, 218, 325, 223) > 0);
     }
 
     [Fact]
