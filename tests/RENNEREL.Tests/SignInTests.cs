@@ -6,12 +6,15 @@ namespace RENNEREL.Tests;
 
 public class SignInTests
 {
-    /// <summary>Types the phone number and password into MainPage and taps 登录.</summary>
+    /// <summary>Types the phone number and password into MainPage, taps 登录 and waits for Navi or an alert.</summary>
     internal static async Task SignIn(Host h, string tel, string password = "123456")
     {
         h.Type("Tel", tel);
         h.Type("Pwd", password);
+        int shown = h.Dialogs.Count;
         await h.Tap("登录");
+        await h.WaitFor(() => h.CurrentPage is not MainPage || h.Dialogs.Count > shown);
+        await h.Settle();
     }
 
     /// <summary>The phone, started against the server stand-in and signed in as tel.</summary>
