@@ -1,7 +1,4 @@
 using SkiaSharp;
-using SkiaSharp.Views.Maui;
-using SkiaSharp.Views.Maui.Controls;
-using System.Runtime.InteropServices.JavaScript;
 
 namespace RENNEREL;
 

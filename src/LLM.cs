@@ -1,20 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.Text;
-using System.Net.Http;
-using System.IO;
-using System.Net.Mail;
-using System.Net;
-using System.Threading.Tasks;
-using Microsoft.Maui;
-using Microsoft.Maui.ApplicationModel;
-using Microsoft.Maui.Storage;
-using Microsoft.Maui.Authentication;
-using Microsoft.Maui.Controls;
-using Newtonsoft;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static RENNEREL.LLM;
 using System.Net.Http.Headers;
 namespace RENNEREL
 {

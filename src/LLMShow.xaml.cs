@@ -1,14 +1,4 @@
-using Microsoft.Maui;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.ApplicationModel;
-using System;
-using System.IO;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
-using System.Net.Http;
-using Android.Webkit; 
-using Android.Runtime;
 using Markdig;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

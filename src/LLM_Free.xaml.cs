@@ -1,12 +1,6 @@
 using System.Text;
-using System.Net.Http.Headers;
-using System.Net.Http.Json;
-using System.Text.Json.Serialization;
-using System.Text.Json;
 using Markdig;
 using Newtonsoft.Json.Linq;
-using System.Net.Http;
-using Newtonsoft.Json;
 
 
 namespace RENNEREL;

@@ -1,6 +1,3 @@
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
-
 namespace RENNEREL;
 
 public partial class LLM_IN : ContentPage

@@ -1,7 +1,3 @@
-using System;
-using System.Net.Mail;
-using static System.Math;
-using System.Windows;
 using SkiaSharp;
 namespace RENNEREL
 

@@ -1,5 +1,3 @@
-using SkiaSharp.Views.Maui.Controls;
-
 namespace RENNEREL
 {
     public static class MauiProgram

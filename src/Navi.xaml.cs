@@ -1,25 +1,5 @@
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SkiaSharp;
-using Newtonsoft.Json;
-using System;
-using System.Net.Http;
-using System.Threading.Tasks;
 using System.Web;
-using System.Collections.Generic;
-using System.Security.Cryptography;
-using Microsoft.Maui.ApplicationModel.Communication;
-using System.Diagnostics.Metrics;
-using Microsoft.Maui.Dispatching;
-using static System.Net.Mime.MediaTypeNames;
-using System.Text.Encodings;
-using System.Net.Http.Json;
-using Newtonsoft.Json.Linq;
-using Markdig;
-using System;
-using System.Text.Json;
-using System.Data.SqlTypes;
-using System.Net.Mail;
 
 namespace RENNEREL;
 

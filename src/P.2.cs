@@ -1,5 +1,4 @@
 using SkiaSharp;
-using System;
 
 
 
@@ -435,7 +434,7 @@ namespace RENNEREL
             {
                 Color = color1,
                 IsAntialias = true,
-                TextSize = (float)size
+                TextSize = size
             };
             SKFontMetrics font_otrics = paint.FontMetrics;
             float h = font_otrics.Descent;
@@ -915,7 +914,7 @@ namespace RENNEREL
                 Plot_load_char(F1, ref STR,ref Lo);//置数
                 if ((NQM_flag == -1) & Class1.Unit_flag) STR = STR + "kN/m";
                 
-                plot_Text(sender,(float)6, (float)(yy + Math.Sign(yy) * 5), STR, 10, 0, 1, paint1.Color, 1, 1, 0);
+                plot_Text(sender, 6, (float)(yy + Math.Sign(yy) * 5), STR, 10, 0, 1, paint1.Color, 1, 1, 0);
             }
             if (!EQ_99(F2, 0))
             {

@@ -1,4 +1,3 @@
-using System;
 using SkiaSharp;
 namespace RENNEREL
 {
@@ -118,9 +117,9 @@ namespace RENNEREL
             // and the method falls through to B=1, C=A.
             for (i = 1; i <= A / 3; i++)
             {
-                if (A % i == 0 && EQ((int)Math.Sqrt((double)(A / i)) - Math.Sqrt((double)(A / i)), 0))
+                if (A % i == 0 && EQ((int)Math.Sqrt(A / i) - Math.Sqrt(A / i), 0))
                 {
-                    B = (int)(Math.Sqrt((double)A / (double)i));
+                    B = (int)(Math.Sqrt(A / (double)i));
                     C = i;
                     return true;
                 }

@@ -1,12 +1,4 @@
-using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Graphics;
-using RENNEREL;
-using Newtonsoft.Json;
 using SkiaSharp;
-using SkiaSharp.Views.Maui;
-using SkiaSharp.Views.Maui.Controls;
-using System;
-using static Microsoft.Maui.ApplicationModel.Permissions;
 using static RENNEREL.Class1;
 
 namespace RENNEREL
@@ -309,8 +301,8 @@ namespace RENNEREL
 			{
 				float X, Y;
 				SKPoint PC = new SKPoint(), pN = new SKPoint();
-				X = PP.X + (float)Dx;
-				Y = PP.Y + (float)Dy;
+				X = PP.X + Dx;
+				Y = PP.Y + Dy;
 				PC.X = X;
 				PC.Y = Y;
 				pN = PC;
@@ -550,7 +542,7 @@ namespace RENNEREL
 				float X, Y;
 				SKPoint PC = new SKPoint(), pN = new SKPoint();
 				X = PcP.X;
-				Y = PcP.Y + (float)Dy;
+				Y = PcP.Y + Dy;
 				PC.X = X;
 				PC.Y = Y;
 				switch (Ori)
@@ -652,7 +644,7 @@ namespace RENNEREL
 					case 0:
 						// X moves by Dx first, so the ground, the spring and both joints follow
 						// the offset position.
-						X -= (float)Dx; PC.X = X; PC.X = X - 16;
+						X -= Dx; PC.X = X; PC.X = X - 16;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
 
 						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
@@ -680,7 +672,7 @@ namespace RENNEREL
 						break;
 
 					case 1:
-						X += (float)Dx;
+						X += Dx;
 						PC.X = X;
 						PC.X = X + 16;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));

@@ -1,7 +1,4 @@
 using SkiaSharp;
-using System;
-using Microsoft.Maui.Graphics;
-using System.Linq;
 using static RENNEREL.Class1;
 
 

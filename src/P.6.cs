@@ -1,5 +1,4 @@
 using SkiaSharp;
-using System;
 
 #pragma warning disable 8602, 8600, 8603, 8625, 8618
 
@@ -719,7 +718,7 @@ namespace RENNEREL
                     skPath.AddPath(textPath);
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
-                    using (var fillPaint = new SKPaint { Color = SKColors.SkyBlue.WithAlpha((byte)100), IsStroke = false })
+                    using (var fillPaint = new SKPaint { Color = SKColors.SkyBlue.WithAlpha(100), IsStroke = false })
                         GG.DrawRect(rectangle, fillPaint);
                     skPath.Dispose();
                     break;
@@ -728,7 +727,7 @@ namespace RENNEREL
                     skPath.AddPath(textPath);
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
-                    using (var fillPaint = new SKPaint { Color = bCr.WithAlpha((byte)180), IsStroke = false })
+                    using (var fillPaint = new SKPaint { Color = bCr.WithAlpha(180), IsStroke = false })
                         GG.DrawRect(rectangle, fillPaint);
                     skPath.Dispose();
                     break;

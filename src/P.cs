@@ -1,5 +1,3 @@
-using System;
-
 using SkiaSharp;
 
 namespace RENNEREL

@@ -1,7 +1,4 @@
 using SkiaSharp;
-using System;
-using System.Drawing;
-using System.Numerics;
 
 namespace RENNEREL
 {

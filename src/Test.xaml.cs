@@ -1,10 +1,4 @@
-using Microsoft.Maui;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Xaml;
-using Microsoft.Maui.Graphics;
-using System;
 using System.Text.RegularExpressions;
-using Microsoft.Maui.Storage;
 
 namespace RENNEREL
 {
