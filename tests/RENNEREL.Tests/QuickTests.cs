@@ -1,4 +1,4 @@
-// Quick question (issue 8): Navi's 快问快答 through Class1.GetQuck and SUBMIT_to.
+// Quick question: Navi's 快问快答 through Class1.GetQuck and SUBMIT_to.
 using RENNEREL.Phone;
 using RENNEREL.Server;
 using Xunit;

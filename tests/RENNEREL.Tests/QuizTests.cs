@@ -1,4 +1,4 @@
-// Classroom quiz (issue 7): Navi → Test → WorkQ for a student and for a teacher with two classes.
+// Classroom quiz: Navi → Test → WorkQ for a student and for a teacher with two classes.
 using RENNEREL.Phone;
 using RENNEREL.Server;
 using SkiaSharp;

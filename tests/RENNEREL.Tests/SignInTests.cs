@@ -1,4 +1,4 @@
-// Sign-in through MainPage (issue 3): Navi's header and buttons by user type, and the refused sign-ins.
+// Sign-in through MainPage: Navi's header and buttons by user type, and the refused sign-ins.
 using RENNEREL.Phone;
 using Xunit;
 

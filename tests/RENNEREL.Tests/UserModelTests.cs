@@ -1,4 +1,4 @@
-// 我的模型 (issue 6): OpenModel loads the user's models from the server stand-in's category tree and question list.
+// 我的模型: OpenModel loads the user's models from the server stand-in's category tree and question list.
 using System.Net;
 using System.Net.Sockets;
 using RENNEREL.Phone;
