@@ -52,17 +52,17 @@ namespace RENNEREL
             JObject json = JObject.Parse(str);
             if (json["code"]?.ToString() != "1") return false;
             JArray qs = (JArray)json["payLoad"]["questions"];
-            pRRRR sdf = default;
-            sdf.N_prb = qs.Count;
-            sdf.Title = json["payLoad"]["title"].ToString();
-            Match match = Regex.Match(sdf.Title, "N里N面N是N名N字N(.*?)SCR");
-            sdf.Name = match.Success ? match.Groups[1].Value : "未命名小测";
-            sdf.MoDe = "0";
-            sdf.prbID = qs.Select(q => int.Parse(q["numberId"].ToString())).ToList();
-            sdf.content = qs.Select(q => q["content"].ToString()).ToList();
-            sdf.IS_DO = new List<bool>();
-            sdf.SCO = qs.Select(q => 0.0).ToList();
-            data_JB.Add(sdf);
+            pRRRR work = default;
+            work.N_prb = qs.Count;
+            work.Title = json["payLoad"]["title"].ToString();
+            Match match = Regex.Match(work.Title, "N里N面N是N名N字N(.*?)SCR");
+            work.Name = match.Success ? match.Groups[1].Value : "未命名小测";
+            work.MoDe = "0";
+            work.prbID = qs.Select(q => int.Parse(q["numberId"].ToString())).ToList();
+            work.content = qs.Select(q => q["content"].ToString()).ToList();
+            work.IS_DO = new List<bool>();
+            work.SCO = qs.Select(q => 0.0).ToList();
+            data_JB.Add(work);
             return true;
         }
 

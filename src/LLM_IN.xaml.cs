@@ -6,12 +6,12 @@ public partial class LLM_IN : ContentPage
     /// Chapter titles indexed by Class1.Num_C_LLM; must have at least as many entries as
     /// Class1.Q_C_LLM or NNam lookups go out of range.
     /// </summary>
-    string[]naa = {"绪论","几何组成分析","静定结构内力分析","静定结构位移计算","力法","位移法","力矩分配法","影响线","矩阵位移法","动力分析","稳定分析"};
+    string[]chapterNames = {"绪论","几何组成分析","静定结构内力分析","静定结构位移计算","力法","位移法","力矩分配法","影响线","矩阵位移法","动力分析","稳定分析"};
     public LLM_IN()
     {
         InitializeComponent();
 
-        NNam.Text = naa[Class1.Num_C_LLM];
+        NNam.Text = chapterNames[Class1.Num_C_LLM];
         for (int i = 0; i < Class1.Q_C_LLM[Class1.Num_C_LLM].Count; i++)
         {
             // Copied per iteration so each click handler keeps its own question index rather than
@@ -44,8 +44,7 @@ public partial class LLM_IN : ContentPage
             // question was chosen.
             Class1.Num_I_LLM = i;
             LLM.DEEP00(Class1.Q_C_LLM[Class1.Num_C_LLM][Class1.Num_I_LLM]);
-            LLMShow llm = new LLMShow();
-            await Navigation.PushAsync(llm);
+            await Navigation.PushAsync(new LLMShow());
         }
         catch (Exception ex)
         {
@@ -66,7 +65,7 @@ public partial class LLM_IN : ContentPage
         {
             INy.Clear();
             Class1.Num_C_LLM--;
-            NNam.Text = naa[Class1.Num_C_LLM];
+            NNam.Text = chapterNames[Class1.Num_C_LLM];
             for (int i = 0; i < Class1.Q_C_LLM[Class1.Num_C_LLM].Count; i++)
             {
                 int currentIndex = i;
@@ -79,7 +78,7 @@ public partial class LLM_IN : ContentPage
                 };
                 button.Margin = new Thickness(10);
                 button.HorizontalOptions = LayoutOptions.Center;
-                button.Clicked += (s, i) => HandleButtonClick(currentIndex);
+                button.Clicked += (s, args) => HandleButtonClick(currentIndex);
                 INy.Children.Add(button);
             }
         }
@@ -95,7 +94,7 @@ public partial class LLM_IN : ContentPage
         {
             INy.Clear();
             Class1.Num_C_LLM++;
-            NNam.Text = naa[Class1.Num_C_LLM];
+            NNam.Text = chapterNames[Class1.Num_C_LLM];
             for (int i = 0; i < Class1.Q_C_LLM[Class1.Num_C_LLM].Count; i++)
             {
                 int currentIndex = i;
@@ -108,7 +107,7 @@ public partial class LLM_IN : ContentPage
                 };
                 button.Margin = new Thickness(10);
                 button.HorizontalOptions = LayoutOptions.Center;
-                button.Clicked += (s,i) => HandleButtonClick(currentIndex);
+                button.Clicked += (s,args) => HandleButtonClick(currentIndex);
                 INy.Children.Add(button);
             }
         }
