@@ -12,7 +12,7 @@ public partial class AI_ : ContentPage
 		// Q_LLM is read only after this call returns.
 		Class1.Get_Qa();
         // Fresh lists on every tap, so pressing again doesn't duplicate questions.
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < Class1.Q_C_LLM.Length; i++)
         {
             Class1.Q_C_LLM[i] = new List<string>();
         }
@@ -67,8 +67,7 @@ public partial class AI_ : ContentPage
                 Class1.Q_C_LLM[10].Add(temp[1]);
             }
         }
-        var qaPage = new Chapter_LLM();
-        await Navigation.PushAsync(qaPage);
+        await Navigation.PushAsync(new Chapter_LLM());
     }
 
     private async void OnLLM_USER(object sender, EventArgs e)
@@ -80,7 +79,6 @@ public partial class AI_ : ContentPage
             // A result not found in _courseNames stores -1.
             Class1._selectedCourseIndex = Array.IndexOf(Class1._courseNames, cs);
         }
-        LLM_Free qaPage = new LLM_Free();
-        await Navigation.PushAsync(qaPage);
+        await Navigation.PushAsync(new LLM_Free());
     }
 }

@@ -11,8 +11,7 @@ public partial class Chapter_LLM : ContentPage
             "力法", "位移法", "力矩分配法", "影响线", "矩阵位移法", "动力分析", "稳定分析"
         };
 
-        // The count 11 must match chapterNames; more would index past the array.
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < chapterNames.Length; i++)
         {
             // Copies the loop variable so each click handler keeps its own chapter index;
             // capturing i directly would be safe in C# for-loops only by copy, and this makes the
