@@ -87,9 +87,7 @@ namespace RENNEREL
             // The client is rebuilt before every request so it always matches the current
             // Index_LLM.
             DeepSeekHelper();
-            string gg = await GetResponseAsync(prompt);
-
-            return gg;
+            return await GetResponseAsync(prompt);
         }
         public static void DEEP00(string prompt)
         {
@@ -118,12 +116,12 @@ namespace RENNEREL
                 body.Add("temperature", 0.3);
                 body.Add("stream", true); // 切换为流式模式
 
-                JArray message = new JArray();
-                JObject message1 = new JObject();
-                message1.Add("role", "user");
-                message1.Add("content", prompt);
-                message.Add(message1);
-                body.Add("messages", message);
+                JArray messages = new JArray();
+                JObject userMessage = new JObject();
+                userMessage.Add("role", "user");
+                userMessage.Add("content", prompt);
+                messages.Add(userMessage);
+                body.Add("messages", messages);
             }
             // 2. 创建HTTP请求（重要：使用ResponseHeadersRead）
             request = new HttpRequestMessage(HttpMethod.Post, API_URL[Index_LLM]);
@@ -171,15 +169,15 @@ namespace RENNEREL
                         // Only the first choice's incremental "delta.content" is appended; chunks
                         // without it, such as role-only or final chunks, are skipped, and a "data:
                         // [DONE]" line fails to parse and lands in the JsonException branch.
-                        string reo = chunk["choices"]?[0]?["delta"]?["content"]?.ToString();
-                        if (!string.IsNullOrEmpty(reo))
+                        string deltaText = chunk["choices"]?[0]?["delta"]?["content"]?.ToString();
+                        if (!string.IsNullOrEmpty(deltaText))
                         {
-                            finalContent += reo;
+                            finalContent += deltaText;
                             // The whole accumulated text is converted again on every chunk, so the
                             // cost grows with the answer length; each conversion sees complete
                             // markdown up to that point rather than a fragment.
-                            string gg = Markdig.Markdown.ToHtml(finalContent);
-                            string ggg = @"
+                            string bodyHtml = Markdig.Markdown.ToHtml(finalContent);
+                            string pageHtml = @"
                                                 <!DOCTYPE html>
                                                 <html>
                                                     <head>
@@ -195,13 +193,13 @@ namespace RENNEREL
                                                             }
                                                         </style>
                                                     </head>
-                                                    <body>" + gg + "</body>\r\n                                                </html>";
+                                                    <body>" + bodyHtml + "</body>\r\n                                                </html>";
 
                             // The callback is empty, so nothing is shown on the UI thread; the
-                            // HTML in ggg goes unused.
+                            // HTML in pageHtml goes unused.
                             MainThread.BeginInvokeOnMainThread(() => { });
 
-                            Console.Write(reo); // 实时输出内容
+                            Console.Write(deltaText); // 实时输出内容
                         }
                     }
                     catch (JsonException ex)
@@ -237,12 +235,12 @@ namespace RENNEREL
                     body.Add("model", LLM_Model[Index_LLM]);
                     body.Add("temperature", 0.3);
                     body.Add("stream", false);
-                    JArray message = new JArray();
-                    JObject message1 = new JObject();
-                    message1.Add("role", "user");
-                    message1.Add("content", prompt);
-                    message.Add(message1);
-                    body.Add("messages", message);
+                    JArray messages = new JArray();
+                    JObject userMessage = new JObject();
+                    userMessage.Add("role", "user");
+                    userMessage.Add("content", prompt);
+                    messages.Add(userMessage);
+                    body.Add("messages", messages);
 
                 }
 
@@ -265,7 +263,7 @@ namespace RENNEREL
 
                     if (Index_LLM == 2)//腾讯混元Agent
                     {
-                        string rspwhsdgfm = "";
+                        string answer = "";
                         // The agent endpoint answers in SSE form even though the body is read in
                         // one piece, so events are split on blank lines, accepting both CRLF and
                         // LF endings.
@@ -285,12 +283,12 @@ namespace RENNEREL
                                     var dataObj = JObject.Parse(eventData)["payload"] as JObject;
                                     if (eventType == "reply" && dataObj != null)
                                     {
-                                        string content111 = dataObj["content"]?.ToString();
+                                        string replyContent = dataObj["content"]?.ToString();
                                         bool isFinal = dataObj["is_final"]?.ToObject<bool>() ?? false;
                                         // Each "reply" event overwrites the previous one instead
                                         // of appending, so the last reply event received becomes
                                         // the answer, whether or not is_final is set.
-                                        rspwhsdgfm = (content111);
+                                        answer = replyContent;
                                     }
                                     else if (eventType == "error" && dataObj != null)
                                     {
@@ -314,7 +312,7 @@ namespace RENNEREL
                                 }
                             }
                         }
-                        return rspwhsdgfm + "\r\n\r\n    By:结力智教\r\n\r\n本回答内容由商用大语言模型自动生成，不代表SMIA开发团队立场，回答准确性请用户自行甄别\r\n\r\n" + "SMIA团队对用户引用本回答造成的任何后果不承担连带责任。";
+                        return answer + "\r\n\r\n    By:结力智教\r\n\r\n本回答内容由商用大语言模型自动生成，不代表SMIA开发团队立场，回答准确性请用户自行甄别\r\n\r\n" + "SMIA团队对用户引用本回答造成的任何后果不承担连带责任。";
 
 
 
