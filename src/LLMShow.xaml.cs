@@ -448,9 +448,7 @@ namespace RENNEREL
                         // Replacing the content resets the scroll offset, so the current offset is
                         // read first and restored after the update.
                         string scrollJs = "window.scrollY;";
-                        string scrollResult = null;
-
-                        scrollResult = await Wbb.EvaluateJavaScriptAsync(scrollJs);
+                        string scrollResult = await Wbb.EvaluateJavaScriptAsync(scrollJs);
 
                         // The script result comes back as a quoted string, so the quotes are
                         // trimmed and it is parsed with the invariant culture. If it is empty or
