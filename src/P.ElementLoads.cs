@@ -394,13 +394,13 @@ namespace RENNEREL
             {
                 ON1 = new SKPoint
                     (
-                        (float)(x1 + R * Math.Cos(D0 / 180F * 3.141592653589793)),
-                        (float)(y1 + R * Math.Sin(D0 / 180F * 3.141592653589793))
+                        (float)(x1 + R * Math.Cos(D0 / 180F * Math.PI)),
+                        (float)(y1 + R * Math.Sin(D0 / 180F * Math.PI))
                     );
                 ON3 = new SKPoint
                 (
-                        (float)(x1 + (R + 20f) * Math.Cos(D0 / 180F * 3.141592653589793)),
-                        (float)(y1 + (R + 20f) * Math.Sin(D0 / 180F * 3.141592653589793))
+                        (float)(x1 + (R + 20f) * Math.Cos(D0 / 180F * Math.PI)),
+                        (float)(y1 + (R + 20f) * Math.Sin(D0 / 180F * Math.PI))
                     );  
                 sender.DrawLine(ON1, ON3, paint1);
                 if (F > 0) draw_Arrow(sender, ON1, ON3, 1, paint1.Color);
@@ -412,8 +412,8 @@ namespace RENNEREL
                 {
                     ON3 = new SKPoint
                     (
-                        (float)(x1 + (R + 30f) * Math.Cos(D0 / 180F * 3.141592653589793)),
-                        (float)(y1 + (R + 30f) * Math.Sin(D0 / 180F * 3.141592653589793))
+                        (float)(x1 + (R + 30f) * Math.Cos(D0 / 180F * Math.PI)),
+                        (float)(y1 + (R + 30f) * Math.Sin(D0 / 180F * Math.PI))
                     );
 
                     plot_Text(sender, ON3.X, ON3.Y, STRW, 12, 0f, 1, paint1.Color, 1, 1, 0);
@@ -520,7 +520,7 @@ namespace RENNEREL
             {
                 // Atan(co/si) gives the angle from the y axis. It is mapped into the quadrant
                 // given by the signs of co and si.
-                alph = (float)Math.Abs(Math.Atan(co / si) * 180d / 3.141592653589793d);
+                alph = (float)Math.Abs(Math.Atan(co / si) * 180d / Math.PI);
                 if ((co > 0) & (si >= 0))//第1象限
                     alph = 90 - alph;
                 else if ((co >= 0) & (si < 0))//第4象限
