@@ -38,7 +38,7 @@ namespace RENNEREL
                             find_Element_sc(Class1.Pele[i].Ele, ref si, ref co);
                             endxy_xy(out x1, out y1, out x2, out y2, Class1.Pele[i].Ele, 0);
                             r = lenth(x1, y1, x2, y2);
-                            draw_q(sender, x1, y1, (float)si, (float)co, (float)r, F, Class1.Pele[i].about_L);
+                            draw_q(sender, x1, y1, (float)si, (float)co, r, F, Class1.Pele[i].about_L);
                             break;
                         case 1:
                             F = (float)Class1.Pele[i].q;
@@ -54,7 +54,7 @@ namespace RENNEREL
                             x = x1; y = y1;
                             x1 = (float)(x + co * L1 * r);
                             y1 = (float)(y + si * L1 * r);
-                            draw_q(sender, x1, y1, (float)si, (float)co, (float)(L2 * r), F, Class1.Pele[i].about_L);
+                            draw_q(sender, x1, y1, (float)si, (float)co, L2 * r, F, Class1.Pele[i].about_L);
                             ON1.X = x;
                             ON1.Y = y;
                             ON3.X = x1;
@@ -101,7 +101,7 @@ namespace RENNEREL
                                 co = -1;
                                 F = -F;
                             }
-                            draw_q(sender, x1, y1, (float)si, (float)co, (float)(L2 * r), F, Class1.Pele[i].about_L);
+                            draw_q(sender, x1, y1, (float)si, (float)co, L2 * r, F, Class1.Pele[i].about_L);
                             break;
                         case 3://部分分布力 
                             F = (float)Class1.Pele[i].q;
@@ -136,7 +136,7 @@ namespace RENNEREL
                                 if (y2 < y1) y1 = y2;
                                 if (x2 > x1) x1 = x2;
                             }
-                            draw_q(sender, x1, y1, (float)si, (float)co, (float)(L2 * r), F, Class1.Pele[i].about_L);
+                            draw_q(sender, x1, y1, (float)si, (float)co, L2 * r, F, Class1.Pele[i].about_L);
                             break;
                         case 4://集中力
                             F = (float)Class1.Pele[i].q;
@@ -284,7 +284,7 @@ namespace RENNEREL
                             ON3.Y = (float)(y1 + si * L2 * r);
                             // For triangular loads, q1 and q2 are the intensities at the start and
                             // end of the span.
-                            draw_q_Tiangle(sender, x1, y1, (float)si, (float)co, (float)(L2 * r), As, Bs,  Class1.Pele[i].about_L);
+                            draw_q_Tiangle(sender, x1, y1, (float)si, (float)co, L2 * r, As, Bs,  Class1.Pele[i].about_L);
                             break;
                         case 9:
                             F = (float)Class1.Pele[i].q;
@@ -296,7 +296,7 @@ namespace RENNEREL
                             x = x1; y = y1;
                             x1 = (float)(x + co * L1 * r);
                             y1 = (float)(y + si * L1 * r);
-                            draw_q_axi(sender, x1, y1, (float)si, (float)co, (float)(L2 * r), F, Class1.Pele[i].about_L);
+                            draw_q_axi(sender, x1, y1, (float)si, (float)co, L2 * r, F, Class1.Pele[i].about_L);
                             ON1.X = x;
                             ON1.Y = y;
                             ON3.X = x1;
@@ -599,11 +599,11 @@ namespace RENNEREL
                 paint.Dispose();
                 return;
             }
-            ON3.X = (float)x2;
-            ON3.Y = (float)y2;
+            ON3.X = x2;
+            ON3.Y = y2;
             ON1 = Point_RO(ON3, si, co, s, 0);
-            ON3.X = (float)xx;
-            ON3.Y = (float)yy;
+            ON3.X = xx;
+            ON3.Y = yy;
             ON2 = Point_RO(ON3, si, co, s, 0);
             sender.DrawLine(ON1, ON2, paint1);
             LL = lenth(x2, y2, xx, yy);
@@ -635,8 +635,8 @@ namespace RENNEREL
                 }
                     
             }
-            ON3.X = (float)((x2 + xx) / 2);
-            ON3.Y = (float)((y2 + yy) / 2);
+            ON3.X = (x2 + xx) / 2;
+            ON3.Y = (y2 + yy) / 2;
             ON1 = Point_RO(ON3, si, co, oy, 0);
             if ((NQM_flag == -1) & Class1.Unit_flag) STRW = STRW + "kN/m";
             T_to_xylaph(sender, ON1.X, ON1.Y, sico_alph(si, co));
@@ -682,8 +682,8 @@ namespace RENNEREL
             // dx1 is the far end of the shaft, dy1 the start of the drawn line and dx2 the arrow
             // tip, all measured along the direction.
             dx1 = 30; dy1 = 12; dx2 = 1;
-            O.X = (float)x1;
-            O.Y = (float)y1;
+            O.X = x1;
+            O.Y = y1;
 
             if (Typ == 4)
             {
@@ -778,10 +778,10 @@ namespace RENNEREL
             string STR = "";
             Plot_load_char(F, ref STR, ref Lo);
 
-                x = (float)(x1 + LL * co);
-                y = (float)(y1 + LL * si);
-                x2 = (float)x1;
-                y2 = (float)y1;
+                x = x1 + LL * co;
+                y = y1 + LL * si;
+                x2 = x1;
+                y2 = y1;
                 xx = x;
                 yy = y;
                 if (F > 0)
@@ -799,12 +799,12 @@ namespace RENNEREL
                     paint1.Dispose();
                     return;
                 }
-                ON3.X = (float)x2;
-                ON3.Y = (float)y2;
+                ON3.X = x2;
+                ON3.Y = y2;
 
             ON1 = Point_RO(ON3, si, co, 0, s);
-            ON3.X = (float)xx;
-            ON3.Y = (float)yy;
+            ON3.X = xx;
+            ON3.Y = yy;
             ON2 = Point_RO(ON3, si, co, 0, s);
             LL = lenth(x2, y2, xx, yy);
             n = (int)LL / 15;
@@ -887,7 +887,7 @@ namespace RENNEREL
             ON1.Y = 0;
             ON2.X = LL;
             ON2.Y = (float)xx;
-            sender.DrawLine(0, (float)yy, (float)LL, (float)yc, paint1);
+            sender.DrawLine(0, (float)yy, LL, (float)yc, paint1);
             // The span is measured from ON1 to ON2, and ON2 is offset by xx (±2), so LL grows
             // slightly from the value passed in.
             LL = lenth(ON1, ON2);
