@@ -13,7 +13,7 @@ namespace RENNEREL
         {
             string vv = "";
             bool round_flag = false;
-            using (SKPaint transparentBrush = new SKPaint()
+            using (SKPaint barBrush = new SKPaint()
             {
                 IsStroke = true,
                 IsAntialias = true,
@@ -68,7 +68,7 @@ namespace RENNEREL
                     y = (float)Math.Sin((225 - 30) * Math.PI / 180) * (15);
                     if (NQM_flag != 21 || Class1.N_show_MN_F > Class1.N_Force_method)
                     {
-                        sender.DrawLine(0, 0, (float)x, (float)y, Brush);
+                        sender.DrawLine(0, 0, x, y, Brush);
                     }
                     draw_arrow_screen(sender, 15, 0, (float)Math.Sin(60 * Math.PI / 180), (float)Math.Cos(60 * Math.PI / 180), 15, 4, SKColors.Red);
                     plot_Text(sender, 12, -28, vv, 12, 0, 1, Brush.Color);
@@ -84,20 +84,20 @@ namespace RENNEREL
                     y = (float)Math.Sin((225 - 30) * Math.PI / 180) * (15);
                     if (NQM_flag != 21 || Class1.N_show_MN_F > Class1.N_Force_method)
                     {
-                        sender.DrawLine(0, 0, (float)x, (float)y, Brush);
+                        sender.DrawLine(0, 0, x, y, Brush);
                     }
                     draw_arrow_screen(sender, -15, 0, (float)Math.Sin(60 * Math.PI / 180), -(float)Math.Cos(60 * Math.PI / 180), 15, 4, SKColors.Red);
                     plot_Text(sender, -12, -28, vv, 12, 0, 1, Brush.Color);
                 }
                 if (round_flag || ((NQM_flag == 11 || NQM_flag == 12) && Class1.N_show_MN <= Class1.N_dis))
                 {
-                    sender.DrawLine(-2.5f, -11f, -2.5f, -19f,transparentBrush);
-                    sender.DrawLine(2.5f, -11f, 2.5f, -19f, transparentBrush);
+                    sender.DrawLine(-2.5f, -11f, -2.5f, -19f,barBrush);
+                    sender.DrawLine(2.5f, -11f, 2.5f, -19f, barBrush);
                 }
                 T_Back_xylaph(sender);
 
                 // The using blocks already dispose these paints.
-                transparentBrush.Dispose();
+                barBrush.Dispose();
                 Brush.Dispose();
             }
         }
@@ -632,7 +632,7 @@ namespace RENNEREL
                             case 0:
                                 // With Lo 0 no symbol is added, only the denominator when it is
                                 // not 1.
-                                vv = (vvP[1] == 1 ? "" : "/" + vvP[1].ToString()); ;
+                                vv = (vvP[1] == 1 ? "" : "/" + vvP[1].ToString());
                                 break;
                             case 1:
                                 vv = Class1.PARA_CHAR[1] + (vvP[1] == 1 ? "" : "/" + vvP[1].ToString());
@@ -686,7 +686,7 @@ namespace RENNEREL
                                 vv = "/" + (vvS[0] == 1 ? "" : vvS[0].ToString()) + Class1.PARA_CHAR[1];
                                 break;
                             case 0:
-                                vv = (vvS[0] == 1 ? "" : "/" + vvS[0].ToString()); ;
+                                vv = (vvS[0] == 1 ? "" : "/" + vvS[0].ToString());
                                 break;
                             case 1:
                                 vv = Class1.PARA_CHAR[1] + (vvS[0] == 1 ? "" : "/" + vvS[0].ToString());
@@ -806,19 +806,19 @@ namespace RENNEREL
 
         {
             float x1, x2, y1, y2;
-            using (SKPaint array = new SKPaint()
+            using (SKPaint paint = new SKPaint()
             {
                 Color = color1,
                 IsStroke = true,
                 IsAntialias = true,
-                StrokeWidth = (float)width_line
+                StrokeWidth = width_line
             })
             {
                 x1 = x;
                 y1 = y;
                 x2 = x1 + L * co;
                 y2 = y1 + L * si;
-                sender.DrawLine((float)x1, (float)y1, (float)x2, (float)y2, array);
+                sender.DrawLine(x1, y1, x2, y2, paint);
             }
         }
         #endregion
@@ -934,8 +934,8 @@ namespace RENNEREL
                 /*结束计算角度  平移*/
                 if (NQM_flag == 19)
                 {
-                    p.X = (float)(x + 5);
-                    p.Y = (float)(y - 38);
+                    p.X = x + 5;
+                    p.Y = y - 38;
                     using (SKPaint Brush = new SKPaint { Color = SKColors.Red, IsStroke = true, IsAntialias = true, StrokeWidth = 1, })
                     {
                         plot_Text(sender, p.X, p.Y, "#2Z5", 12, 0, 1, Brush.Color, 0, 2);
@@ -957,8 +957,8 @@ namespace RENNEREL
                 {
                     using (SKPaint Brush = new SKPaint { Color = SKColors.Red, IsStroke = true, IsAntialias = true, StrokeWidth = 2, })
                     {
-                        sender.DrawLine((float)x + 4, (float)y + 25, (float)x - 4, (float)y + 25, Brush);
-                        sender.DrawLine((float)x + 4, (float)y + 21, (float)x - 4, (float)y + 21, Brush);
+                        sender.DrawLine(x + 4, y + 25, x - 4, y + 25, Brush);
+                        sender.DrawLine(x + 4, y + 21, x - 4, y + 21, Brush);
                     }
                 }
                 if (Class1.Unit_flag && NQM_flag == -1 && round_flag == true)
@@ -1083,8 +1083,8 @@ namespace RENNEREL
                 {
                     using (SKPaint Brush = new SKPaint { Color = SKColors.Red, IsStroke = true, IsAntialias = true, StrokeWidth = 2, })
                     {
-                        sender.DrawLine((float)x + sh, (float)y - 4, (float)x + sh, (float)y + 4, Brush);//左边竖线
-                        sender.DrawLine((float)x + sk, (float)y - 4, (float)x + sk, (float)y + 4, Brush);
+                        sender.DrawLine(x + sh, y - 4, x + sh, y + 4, Brush);//左边竖线
+                        sender.DrawLine(x + sk, y - 4, x + sk, y + 4, Brush);
                     }
                 }
                 // co = sign(v) gives the direction, so the arrow points left for positive v.
