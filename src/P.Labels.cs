@@ -11,7 +11,7 @@ namespace RENNEREL
         /// the total width for alignment, then a drawing pass renders it. The return value is
         /// always SKRect.Empty; the drawn width is left in PLOT_W instead.
         /// </summary>
-        public static SKRect Draw_st(SKCanvas GG, SKPaint drawbrush, float H, int align, int V_algn, string A, SKPoint P, int WRT = 0)
+        public static SKRect Draw_st(SKCanvas canvas, SKPaint drawbrush, float H, int align, int V_algn, string A, SKPoint P, int WRT = 0)
         {
             int pos;
             int count;
@@ -710,7 +710,7 @@ namespace RENNEREL
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
                     using (var dash = SKPathEffect.CreateDash(new float[] { 4f, 4f }, 0))
                     using (var framePaint = new SKPaint { Color = SKColors.Black, IsStroke = true, StrokeWidth = 0.25f, PathEffect = dash })
-                        GG.DrawRect(rectangle, framePaint);
+                        canvas.DrawRect(rectangle, framePaint);
                     skPath.Dispose();
                     break;
                 case 2:
@@ -719,7 +719,7 @@ namespace RENNEREL
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
                     using (var fillPaint = new SKPaint { Color = SKColors.SkyBlue.WithAlpha(100), IsStroke = false })
-                        GG.DrawRect(rectangle, fillPaint);
+                        canvas.DrawRect(rectangle, fillPaint);
                     skPath.Dispose();
                     break;
                 case 3:
@@ -728,16 +728,16 @@ namespace RENNEREL
                     rectangle = skPath.Bounds;
                     rectangle = new(rectangle.Left - 2f, rectangle.Top - 2f, rectangle.Right + 2f, rectangle.Bottom + 2f);
                     using (var fillPaint = new SKPaint { Color = bCr.WithAlpha(180), IsStroke = false })
-                        GG.DrawRect(rectangle, fillPaint);
+                        canvas.DrawRect(rectangle, fillPaint);
                     skPath.Dispose();
                     break;
             }
             // linePaint copies only the brush colour and strokes, so the bars use the default
             // stroke width whatever the text brush has.
-            GG.DrawPath(textPath, drawbrush);
-            GG.DrawPath(linePath, linePaint);
+            canvas.DrawPath(textPath, drawbrush);
+            canvas.DrawPath(linePath, linePaint);
             using (var extraPaint = new SKPaint { Color = SKColors.Blue, StrokeWidth = 0.25f })
-                GG.DrawPath(extraPath, extraPaint);
+                canvas.DrawPath(extraPath, extraPaint);
 
             // Only this width is stored for later layout; callers cannot get it from the return
             // value.
