@@ -7,11 +7,11 @@ namespace RENNEREL
 
 	{
 		/// <summary>
-		/// Sets the support direction (si, co) at node NNN from the members meeting there, TTT to
-		/// the member count from GET_ele_node(NNN, 5) minus one, and ORI to a free side (0 left, 1
-		/// right, 2 up, 3 down) or -1 when none is found.
+		/// Sets the support direction (si, co) at <paramref name="node"/> from the members meeting
+		/// there, memberCount to the member count from GET_ele_node(node, 5) minus one, and ORI to a
+		/// free side (0 left, 1 right, 2 up, 3 down) or -1 when none is found.
 		/// </summary>
-		public static void FIND_SUP_attri(int NNN, ref int TTT, ref double si, ref double co, ref int ORI)
+		public static void FIND_SUP_attri(int node, ref int memberCount, ref double si, ref double co, ref int ORI)
 		{
 			// ORI stays -1 unless the support-code check near the end finds a free side.
 			ORI = -1;
@@ -24,16 +24,15 @@ namespace RENNEREL
 			double n1, n2, n3, n4;
 			double[] s = new double[1];
 			double[] c = new double[1];
-			int[] et = new int[1];
-			et = GET_ele_node(NNN, 5);//5 : N_ele
+			int[] et = GET_ele_node(node, 5);//5 : N_ele
 			// Index 0 of every array returned by GET_ele_node is skipped, so the count is Length -
 			// 1.
-			TTT = et.Length - 1;
-			switch (TTT)
+			memberCount = et.Length - 1;
+			switch (memberCount)
 			{
 				case 0:
 					// With no N_ele members, the lookup falls back to all members at the node.
-					et = GET_ele_node(NNN, 0);
+					et = GET_ele_node(node, 0);
 					if (et.Length - 1 <= 1)
 					{
 
@@ -48,25 +47,25 @@ namespace RENNEREL
 							si = Ele[et[1]].c[0]; co = Ele[et[1]].c[1];
 							// Member direction runs from II to JJ; at its II end it is flipped so
 							// it always points into the node.
-							if (NNN == Ele[et[1]].II) { si *= -1.0; co *= -1.0; }
+							if (node == Ele[et[1]].II) { si *= -1.0; co *= -1.0; }
 						}
 					}
 					else
 					{
-						SC_M_bar_j(NNN, et, ref si, ref co);
+						SC_M_bar_j(node, et, ref si, ref co);
 					}
 					break;
 				case 1:
 					si = Ele[et[1]].c[0]; co = Ele[et[1]].c[1];
-					if (NNN == Ele[et[1]].II) { si *= -1.0; co *= -1.0; }
+					if (node == Ele[et[1]].II) { si *= -1.0; co *= -1.0; }
 					break;
 				case 2:
 					n1 = Ele[et[1]].c[0]; n2 = Ele[et[1]].c[1];
 					n3 = Ele[et[2]].c[0]; n4 = Ele[et[2]].c[1];
 					// Both members are flipped to point into the node before their angles are
 					// averaged.
-					if (Ele[et[1]].II == NNN) { n1 *= -1.0; n2 *= -1.0; }
-					if (Ele[et[2]].II == NNN) { n3 *= -1.0; n4 *= -1.0; }
+					if (Ele[et[1]].II == node) { n1 *= -1.0; n2 *= -1.0; }
+					if (Ele[et[2]].II == node) { n3 *= -1.0; n4 *= -1.0; }
 					sico_alph(n1, n2, ref AL);
 					sico_alph(n3, n4, ref max);
 					//
@@ -82,21 +81,21 @@ namespace RENNEREL
 				// bisect it, unless members lie on both sides.
 				default:
 					{
-						double[] x = new double[TTT + 1];
-						double[] y = new double[TTT + 1];
-						double[] al = new double[TTT + 1];
-						s = new double[TTT + 1];
-						c = new double[TTT + 1];
-						for (i = 1; i <= TTT; i++)
+						double[] x = new double[memberCount + 1];
+						double[] y = new double[memberCount + 1];
+						double[] al = new double[memberCount + 1];
+						s = new double[memberCount + 1];
+						c = new double[memberCount + 1];
+						for (i = 1; i <= memberCount; i++)
 						{
 							s[i] = Ele[et[i]].c[0]; c[i] = Ele[et[i]].c[1];
-							if (NNN == Ele[et[i]].II) { s[i] *= -1.0; c[i] *= -1.0; }
+							if (node == Ele[et[i]].II) { s[i] *= -1.0; c[i] *= -1.0; }
 							sico_alph(s[i], c[i], ref al[i]);
 						}
 
-						for (i = 1; i <= TTT; i++)
+						for (i = 1; i <= memberCount; i++)
 						{
-							for (j = 1; j <= TTT; j++)
+							for (j = 1; j <= memberCount; j++)
 							{
 								if (j != i)
 								{
@@ -112,7 +111,7 @@ namespace RENNEREL
 						// jk counts members with positive x once rotated by -al[AA], jj those with
 						// negative x; members with x exactly 0 count in neither.
 						jk = 0; jj = 0;
-						for (i = 1; i <= TTT; i++)
+						for (i = 1; i <= memberCount; i++)
 						{
 							if (i != AA)
 							{
@@ -141,8 +140,8 @@ namespace RENNEREL
 			//
 			for (int i2 = 1; i2 <= N_s; i2++)
 			{
-				// Only support rows whose node is NNN override the result.
-				if (Sn[0, i2] == NNN)
+				// Only support rows at this node override the result.
+				if (Sn[0, i2] == node)
 				{
 					if (Sn[1, i2] < 0 && Sn[2, i2] == 0 && Sn[3, i2] == 0)
 					{
@@ -150,19 +149,19 @@ namespace RENNEREL
 						// eps is the tolerance on that match.
 						if (X_max > X_min + 0.001)
 						{
-							if (Math.Abs(PPP[NNN].X - X_max) < eps) { si = 0.0; co = 1.0; }
+							if (Math.Abs(PPP[node].X - X_max) < eps) { si = 0.0; co = 1.0; }
 						}
 					}
 					else if (Sn[1, i2] < 0 && Sn[2, i2] < 0 && Sn[3, i2] == 0)
 					{
 						if (X_max > X_min + 0.001)
 						{
-							if (Math.Abs(PPP[NNN].X - X_max) < eps) { si = 0.0; co = 1.0; }
+							if (Math.Abs(PPP[node].X - X_max) < eps) { si = 0.0; co = 1.0; }
 						}
-						// P_XY[NNN] is read here and then used for the node position when testing
+						// P_XY[node] is read here and then used for the node position when testing
 						// the probe segments below.
-						_ = P_XY[NNN];
-						int[] eleArray = GET_ele_node(NNN, 0);//0:snid, all-elements
+						_ = P_XY[node];
+						int[] eleArray = GET_ele_node(node, 0);//0:snid, all-elements
 
 						// Unit probe segments, one left and one right of the node, checked against
 						// every member at the node.
@@ -182,13 +181,13 @@ namespace RENNEREL
 							{
 								// Probes always run from the lower to the higher coordinate, which
 								// keeps the start and end order the same for IS_OV_2_line.
-								startX = P_XY[NNN].X; startY = P_XY[NNN].Y;
-								endX = P_XY[NNN].X + norDes[for0].Width; endY = P_XY[NNN].Y + norDes[for0].Height;
+								startX = P_XY[node].X; startY = P_XY[node].Y;
+								endX = P_XY[node].X + norDes[for0].Width; endY = P_XY[node].Y + norDes[for0].Height;
 							}
 							else //left
 							{
-								startX = P_XY[NNN].X + norDes[for0].Width; startY = P_XY[NNN].Y + norDes[for0].Height;
-								endX = P_XY[NNN].X; endY = P_XY[NNN].Y;
+								startX = P_XY[node].X + norDes[for0].Width; startY = P_XY[node].Y + norDes[for0].Height;
+								endX = P_XY[node].X; endY = P_XY[node].Y;
 							}
 							bool Isover = false;
 							for (int e0 = 1; e0 < eleArray.Length; e0++)
@@ -207,13 +206,13 @@ namespace RENNEREL
 								{
 									if (artDes[for1].Height > 0)  //up
 									{
-										startX = P_XY[NNN].X + artDes[for1].Width; startY = P_XY[NNN].Y + artDes[for1].Height;
-										endX = P_XY[NNN].X; endY = P_XY[NNN].Y;
+										startX = P_XY[node].X + artDes[for1].Width; startY = P_XY[node].Y + artDes[for1].Height;
+										endX = P_XY[node].X; endY = P_XY[node].Y;
 									}
 									else //down
 									{
-										startX = P_XY[NNN].X; startY = P_XY[NNN].Y;
-										endX = P_XY[NNN].X + artDes[for1].Width; endY = P_XY[NNN].Y + artDes[for1].Height;
+										startX = P_XY[node].X; startY = P_XY[node].Y;
+										endX = P_XY[node].X + artDes[for1].Width; endY = P_XY[node].Y + artDes[for1].Height;
 									}
 
 									Isover = false;
@@ -644,7 +643,7 @@ namespace RENNEREL
 					case 0:
 						// X moves by Dx first, so the ground, the spring and both joints follow
 						// the offset position.
-						X -= Dx; PC.X = X; PC.X = X - 16;
+						X -= Dx; PC.X = X - 16;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
 
 						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
@@ -673,7 +672,6 @@ namespace RENNEREL
 
 					case 1:
 						X += Dx;
-						PC.X = X;
 						PC.X = X + 16;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
 
