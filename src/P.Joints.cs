@@ -556,7 +556,7 @@ namespace RENNEREL
                                 for (int k = 1; k <= ele.GetUpperBound(0); k++)
                                 {
                                     // n is the element's far end, seen from node i.
-                                    int n = Convert.ToInt32(i == Ele[ele[k]].II ? Ele[ele[k]].JJ : Ele[ele[k]].II);
+                                    int n = i == Ele[ele[k]].II ? Ele[ele[k]].JJ : Ele[ele[k]].II;
                                     if (Ele[ele[k]].EI == -1)
                                     {
                                         // For EI == -1 elements, the direction comes from model
@@ -652,15 +652,15 @@ namespace RENNEREL
                 return;
             }
 
-            int a, b;
+            int w, b;
             float r1, r2, xx, yy;
             float[] d = new float[N_nod];
 
-            int w = (int)S_H;
-            a = (int)S_W;
+            int h = (int)S_H;
+            w = (int)S_W;
             // A 140-pixel margin is reserved in each direction, e.g. S_H = 640 gives r1 = 500.
-            r1 = w - 140;
-            r2 = a - 140;
+            r1 = h - 140;
+            r2 = w - 140;
             for (b = 1; b <= N_nod; b++)
             {
                 d[b - 1] = P_XY[b].X;
