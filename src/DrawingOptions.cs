@@ -15,14 +15,14 @@ public class NQM_SHOW_CONTROL
     public Boolean Sup_show;
     public Boolean Lock_SC;
     public int M_Value_dim;
-    // Constructor que acepta 4 parámetros bool
-    public NQM_SHOW_CONTROL(bool a, bool b, bool c, bool d)
+    // Constructor that takes 4 bool parameters
+    public NQM_SHOW_CONTROL(bool load, bool ai, bool dimm, bool nodeLabel)
     {
         Mode = 0;
-        Load = a;
-        AI = b;
-        Dimm = c;
-        Node_Label = d;
+        Load = load;
+        AI = ai;
+        Dimm = dimm;
+        Node_Label = nodeLabel;
         Big_EI_show = false;
         Clr = false;
         SMBL = false;
@@ -40,7 +40,7 @@ public class NQM_SHOW_CONTROL
         ELE_code = false;
     }
 
-    // Constructor sin parámetros
+    // Parameterless constructor
     public NQM_SHOW_CONTROL()
     {
         Mode = 0;
