@@ -27,12 +27,12 @@ namespace RENNEREL
             co1 = b[0, 1];
         }
         /// <summary>
-        /// Gives the sine and cosine of the direction used to place a moment symbol at joint NNN.
+        /// Gives the sine and cosine of the direction used to place a moment symbol at joint Nod.
         /// EE is 1-based and EE[0] is never read. If the members at the joint lie on both sides of
         /// the widest pair, the result is si = 0, co = 1. Otherwise it is the bisector of the two
         /// members that are furthest apart.
         /// </summary>
-        public static void SC_M_bar_j(int NNN, int[] EE, ref double si, ref double co)
+        public static void SC_M_bar_j(int Nod, int[] EE, ref double si, ref double co)
         {
             double[] c, s, xx, yy, aa;
             double alph0 = 0, alph11 = 0;
@@ -46,9 +46,9 @@ namespace RENNEREL
             {
                 c[i] = Class1.Ele[EE[i]].c[0];
                 s[i] = Class1.Ele[EE[i]].c[1];
-                // The direction is reversed when NNN is the member's II end, so that every
+                // The direction is reversed when Nod is the member's II end, so that every
                 // member's angle is measured the same way from the joint.
-                if (NNN == Class1.Ele[EE[i]].II)
+                if (Nod == Class1.Ele[EE[i]].II)
                 {
                     c[i] = -c[i]; s[i] = -s[i];
                 }
@@ -182,12 +182,12 @@ namespace RENNEREL
                 Style = SKPaintStyle.Fill,
                 IsAntialias = true
             };
-            using var textPath = new SKPath();
-            textPath.MoveTo(pp[0]);
-            textPath.LineTo(pp[1]);
-            textPath.LineTo(pp[2]);
-            textPath.Close();
-            G.DrawPath(textPath, Pen);
+            using var headPath = new SKPath();
+            headPath.MoveTo(pp[0]);
+            headPath.LineTo(pp[1]);
+            headPath.LineTo(pp[2]);
+            headPath.Close();
+            G.DrawPath(headPath, Pen);
         }
         /// <summary>
         /// Moves PP by y along (co, si) and by x along the perpendicular (-si, co).
@@ -197,13 +197,13 @@ namespace RENNEREL
             return new SKPoint(PP.X - x * si + y * co, PP.Y + x * co + y * si);
         }
         //点的自由度数
-        public static int GET_nub_DF(int KK, int    NN)
+        public static int GET_nub_DF(int Nod, int    Ori)
         {
             if (Class1.IS_TRUSS == true) return 1;
-            int k, j, nub_DF = 1; k = Class1.CODE_DISP_NOD[NN, KK];
+            int k, j, nub_DF = 1; k = Class1.CODE_DISP_NOD[Ori, Nod];
             for (j = 1; j <= Class1.N_nod; j++)
             {
-                if (Class1.P_XY[j].Equals(Class1.P_XY[KK]) && Class1.CODE_DISP_NOD[NN, j] > 0 && k != Class1.CODE_DISP_NOD[NN, j])
+                if (Class1.P_XY[j].Equals(Class1.P_XY[Nod]) && Class1.CODE_DISP_NOD[Ori, j] > 0 && k != Class1.CODE_DISP_NOD[Ori, j])
                     nub_DF += 1;
             }
             return nub_DF;
@@ -250,7 +250,7 @@ namespace RENNEREL
                 StrokeWidth = 2
             };
             int[] nums;
-            double beta = 0, sign0 = 0;
+            double beta = 0, alph0 = 0;
             x0 = Class1.PPP[Nod].X;
             y0 = Class1.PPP[Nod].Y;
             // Joints with support types 1, 6, 7 and 10 are drawn as boundary joints. The symbol is
@@ -265,7 +265,7 @@ namespace RENNEREL
             // are more members, Flag stays 0 and the symbol stays at the node itself with beta 0.
             if (nums.Length == 2)
             {
-                sico_alph(Class1.Ele[nums[1]].c[0], Class1.Ele[nums[1]].c[1], ref sign0);
+                sico_alph(Class1.Ele[nums[1]].c[0], Class1.Ele[nums[1]].c[1], ref alph0);
                 if (Class1.Ele[nums[1]].II == Nod) //若II端为节点，则量xp0
                 {
                     Flag = 1;
@@ -281,7 +281,7 @@ namespace RENNEREL
                     if (is_bianjie) xp0 = -10;
                     x0 += (float)(xp0 * Class1.Ele[nums[1]].c[1]);
                     y0 += (float)(xp0 * Class1.Ele[nums[1]].c[0]);
-                    beta += sign0 - 90;
+                    beta += alph0 - 90;
                 }
                 else if (Class1.Ele[nums[1]].JJ == Nod)
                 {
@@ -297,9 +297,9 @@ namespace RENNEREL
                     if (is_bianjie) yp0 = -10;
                     x0 -= (float)(yp0 * Class1.Ele[nums[1]].c[1]);
                     y0 -= (float)(yp0 * Class1.Ele[nums[1]].c[0]);
-                    // Here beta becomes sign0 + 90. At the II end it is sign0 - 90, so the arc
+                    // Here beta becomes alph0 + 90. At the II end it is alph0 - 90, so the arc
                     // turns to face the member from the opposite end.
-                    beta -= (-sign0 - 90);
+                    beta -= (-alph0 - 90);
                 }
             }
             // Every T_to_xylaph must be matched by T_Back_xylaph before the next one, or later
@@ -369,7 +369,7 @@ namespace RENNEREL
                 if (Flag == 1)
                 {
                     if (is_bianjie)
-                        plot_Text(sender, (float)(-32 * Math.Cos(sign0 * Math.PI / 180)), (float)(32 * Math.Sin(sign0 * Math.PI / 180)),
+                        plot_Text(sender, (float)(-32 * Math.Cos(alph0 * Math.PI / 180)), (float)(32 * Math.Sin(alph0 * Math.PI / 180)),
                             sXY, 12, 0, 1, s_pen.Color, 1, 1, 0);
                     else
                     {
@@ -382,7 +382,7 @@ namespace RENNEREL
                 else
                 {
                     if (is_bianjie)
-                        plot_Text(sender, (float)(-32 * Math.Cos(sign0 * Math.PI / 180)), (float)(32 * Math.Sin(sign0 * Math.PI / 180)),
+                        plot_Text(sender, (float)(-32 * Math.Cos(alph0 * Math.PI / 180)), (float)(32 * Math.Sin(alph0 * Math.PI / 180)),
                             sXY, 12, 0, 1, s_pen.Color, 1, 1, 0);
                     else
                     {
@@ -405,7 +405,7 @@ namespace RENNEREL
                 {
                     int j;
                     int[] Numsj;
-                    int F = 0, L = 0, H = 0;
+                    int dx = 0, dy = 0, H = 0;
                     if (P.GET_nub_DF(Class1.Pnod[I].Nod, Class1.Pnod[I].Ori) > 1)
                     {
                         // Only the first member returned for mode 3 decides the offset.
@@ -465,13 +465,13 @@ namespace RENNEREL
                                     H = 7;
                                     if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                     else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                 }
                                 else if (IS_joint[Class1.Pnod[I].Nod] == 4 || is_same)
@@ -479,13 +479,13 @@ namespace RENNEREL
                                     H = 6;
                                     if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                     else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                 }
                                 else if (IS_joint[Class1.Pnod[I].Nod] == 9)
@@ -493,13 +493,13 @@ namespace RENNEREL
                                     H = 6;
                                     if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                     else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                 }
 
@@ -510,13 +510,13 @@ namespace RENNEREL
                                 H = 14;
                                 if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                 }
                                 else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                 }
 
                                 break;
@@ -524,13 +524,13 @@ namespace RENNEREL
                                 H = 14;
                                 if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                 }
                                 else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                 }
 
                                 break;
@@ -538,13 +538,13 @@ namespace RENNEREL
                                 H = 14;
                                 if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                 }
                                 else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                 }
 
                                 break;
@@ -552,13 +552,13 @@ namespace RENNEREL
                                 H = 7;
                                 if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                 }
                                 else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                 {
-                                    F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                    L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                    dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                    dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                 }
 
                                 break;
@@ -578,13 +578,13 @@ namespace RENNEREL
                                     H = 12;
                                     if (Class1.Ele[Numsj[1]].II == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                     else if (Class1.Ele[Numsj[1]].JJ == Class1.Pnod[I].Nod)
                                     {
-                                        F = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
-                                        L = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
+                                        dx = (int)(-H * Class1.Ele[Numsj[1]].c[1]);
+                                        dy = (int)(-H * Class1.Ele[Numsj[1]].c[0]);
                                     }
                                 }
                             }
@@ -593,26 +593,26 @@ namespace RENNEREL
 
                     switch (Class1.Pnod[I].Ori)
                     {
-                        // Normal loads are drawn in a frame rotated by theta around the node, so F
-                        // and L act as offsets local to that frame. X and Y loads instead receive
+                        // Normal loads are drawn in a frame rotated by theta around the node, so dx
+                        // and dy act as offsets local to that frame. X and Y loads instead receive
                         // absolute screen positions.
                         case (int)Const.Value_normal:
                             T_to_xylaph(sender, Class1.PPP[Class1.Pnod[I].Nod].X, Class1.PPP[Class1.Pnod[I].Nod].Y,
                                 Class1.Pnod[I].theta);
-                            Draw_V_joint_Force(sender, Class1.Pnod[I].P, F, L, Class1.Pnod[I].about_L,
+                            Draw_V_joint_Force(sender, Class1.Pnod[I].P, dx, dy, Class1.Pnod[I].about_L,
                                 Class1.Pnod[I].Nod);
                             T_Back_xylaph(sender);
                             break;
                         case (int)Const.Value_X:
-                            Draw_H_joint_Force(sender, Class1.Pnod[I].P, Class1.PPP[Class1.Pnod[I].Nod].X + F,
-                                Class1.PPP[Class1.Pnod[I].Nod].Y + L, Class1.Pnod[I].about_L, Class1.Pnod[I].Nod);
+                            Draw_H_joint_Force(sender, Class1.Pnod[I].P, Class1.PPP[Class1.Pnod[I].Nod].X + dx,
+                                Class1.PPP[Class1.Pnod[I].Nod].Y + dy, Class1.Pnod[I].about_L, Class1.Pnod[I].Nod);
                             break;
                         case (int)Const.Value_Y:
-                            Draw_V_joint_Force(sender, Class1.Pnod[I].P, Class1.PPP[Class1.Pnod[I].Nod].X + F,
-                                Class1.PPP[Class1.Pnod[I].Nod].Y + L, Class1.Pnod[I].about_L, Class1.Pnod[I].Nod);
+                            Draw_V_joint_Force(sender, Class1.Pnod[I].P, Class1.PPP[Class1.Pnod[I].Nod].X + dx,
+                                Class1.PPP[Class1.Pnod[I].Nod].Y + dy, Class1.Pnod[I].about_L, Class1.Pnod[I].Nod);
                             break;
                         case (int)Const.Value_M:
-                            // Moments ignore F and L and do their own placement from the members
+                            // Moments ignore dx and dy and do their own placement from the members
                             // at the node.
                             Draw_M_joint_Force(sender, Class1.Pnod[I].P, Class1.Pnod[I].Nod, Class1.Pnod[I].about_L);
                             break;
