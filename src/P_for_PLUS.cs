@@ -96,8 +96,7 @@ namespace RENNEREL
             };
                     using (Labelstr)
                     {
-                        string s = "k";
-                        sender.DrawText(s, new SKPoint(x, y - 9), Labelstr);
+                        sender.DrawText("k", new SKPoint(x, y - 9), Labelstr);
                     }
                 }
             }
@@ -310,11 +309,11 @@ namespace RENNEREL
             /*out*/ref double C1, ref double C2)
         {
             float Lenth;
-            float i = Class1.P_XY[Class1.Ele[a].II].X;
-            float j = Class1.P_XY[Class1.Ele[a].II].Y;
-            float m = Class1.P_XY[Class1.Ele[a].JJ].X;
-            float n = Class1.P_XY[Class1.Ele[a].JJ].Y;
-            Lenth = lenth(i, j, m, n);
+            float x1 = Class1.P_XY[Class1.Ele[a].II].X;
+            float y1 = Class1.P_XY[Class1.Ele[a].II].Y;
+            float x2 = Class1.P_XY[Class1.Ele[a].JJ].X;
+            float y2 = Class1.P_XY[Class1.Ele[a].JJ].Y;
+            Lenth = lenth(x1, y1, x2, y2);
             // A zero-length member has no direction, so false is returned and C1 and C2 are left
             // as they were.
             if (Math.Abs(Lenth) < eps)
@@ -323,8 +322,8 @@ namespace RENNEREL
             }
             else
             {
-                C1 = (n - j) / Lenth;
-                C2 = (m - i) / Lenth;
+                C1 = (y2 - y1) / Lenth;
+                C2 = (x2 - x1) / Lenth;
                 return true;
             }
         }
@@ -336,31 +335,31 @@ namespace RENNEREL
             // Any other count draws nothing.
             if (temp.Length == 3)
             {
-                bool TEMP = false;
+                bool flip = false;
                 for (int i = 1; i <= 2; i = i + 1)
                 {
                     // When N coincides with the member's end JJ, the gap mark is flipped 180
                     // degrees so it points back into that member.
                     if (Class1.P_XY[N].Equals(Class1.P_XY[Class1.Ele[temp[i]].JJ]))
                     {
-                        TEMP = true;
+                        flip = true;
                     }
                     else
                     {
-                        TEMP = false;
+                        flip = false;
                     }
-                    draw_1GAP_blank(G, Class1.PPP[N], temp[i], TEMP, true);
+                    draw_1GAP_blank(G, Class1.PPP[N], temp[i], flip, true);
                 }
             }
         }
         //用于辅助PLUS
         public static void draw_1GAP_blank(SKCanvas G, SKPoint P,
-                               int NNN, bool Offset, bool TWE_on = false)
+                               int ele, bool Offset, bool TWE_on = false)
         {
             float x = P.X;
             float y = P.Y;
             // c[2] is used as the member angle in degrees for the canvas rotation.
-            float Angle = (float)Class1.Ele[NNN].c[2];
+            float Angle = (float)Class1.Ele[ele].c[2];
             if (Offset == true)
             {
                 Angle += 180;
@@ -368,7 +367,7 @@ namespace RENNEREL
             G.Save();
             G.Translate(x, y);
             G.RotateDegrees(Angle);
-            using SKPaint CCC = new SKPaint
+            using SKPaint pen = new SKPaint
             {
                 Color = bCr,
                 IsStroke = true,
@@ -379,11 +378,11 @@ namespace RENNEREL
             // to 6.5.
             if (TWE_on == true)
             {
-                G.DrawLine(0, 0, 5, 0, CCC);
+                G.DrawLine(0, 0, 5, 0, pen);
             }
             else
             {
-                G.DrawLine(1.5f, 0, 6.5f, 0, CCC);
+                G.DrawLine(1.5f, 0, 6.5f, 0, pen);
             }
             G.Restore();
         }
@@ -404,14 +403,14 @@ namespace RENNEREL
                 {
                     // A third match after a cleared choice selects again, because temp is back to
                     // 0.
-                    if (EQ(Convert.ToDouble(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1])),
+                    if (EQ(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1]),
                       0) && temp == 0)
                     {
                         temp = 1;
                         N = i;
                         IJ = Class1.Ele[i].II;
                     }
-                    else if (EQ(Convert.ToDouble(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1])),
+                    else if (EQ(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1]),
                       0) && temp == 1)
                     {
                         temp = 0;
@@ -421,14 +420,14 @@ namespace RENNEREL
                 }
                 if (MorS[I] == MorS[Class1.Ele[i].JJ])
                 {
-                    if (EQ(Convert.ToDouble(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1])),
+                    if (EQ(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1]),
                       0) && temp == 0)
                     {
                         temp = 1;
                         N = i;
                         IJ = Class1.Ele[i].JJ;
                     }
-                    else if (EQ(Convert.ToDouble(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1])),
+                    else if (EQ(HorV == true ? Math.Abs(Class1.Ele[i].c[0]) : Math.Abs(Class1.Ele[i].c[1]),
                       0) && temp == 1)
                     {
                         temp = 0;
