@@ -535,8 +535,8 @@ namespace RENNEREL
           Class1.Joi[Class1.Sn[0, i]].Para_sup[2] = alph;
           Class1.Joi[Class1.Sn[0, i]].Para_sup[3] = kk;
           Class1.Joi[Class1.Sn[0, i]].Para_sup[4] = FLAG;
-          // A rigid vertical symbol and a horizontal spring share the same FLAG. Line 555 pairs
-          // them the other way round.
+          // A rigid vertical symbol and a horizontal spring share the same FLAG. The SUP 13 branch
+          // below pairs them the other way round.
           if (Tr) draw_V_hingeSupport(canvas, new SKPoint(Class1.PPP[Class1.Sn[0, i]].X, Class1.PPP[Class1.Sn[0, i]].Y), FLAG, (int)kk);
           if (Tr) draw_H_hingeSupport_k(canvas, new SKPoint(Class1.PPP[Class1.Sn[0, i]].X, Class1.PPP[Class1.Sn[0, i]].Y), FLAG, (int)alph);
         }
@@ -843,7 +843,7 @@ namespace RENNEREL
           G.DrawText("Deformation",point,pen);
           break;
       }
-      // Disposing pen at the end releases the title paint. gra_1 is never disposed.
+      // Disposing pen at the end releases the title paint.
       pen.Dispose();
     }
     /// <summary>
