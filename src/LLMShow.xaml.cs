@@ -224,7 +224,7 @@ namespace RENNEREL
                 _isWebViewReady = true;
 
                 // 首次内容渲染
-                await ABBG(QQ.Text);
+                await StreamAnswerAsync(QQ.Text);
             }
 
         }
@@ -283,7 +283,7 @@ namespace RENNEREL
         /// This sends the prompt to the chat service, appends each streamed text piece to the
         /// buffer and refreshes the page after every piece.
         /// </summary>
-        public async Task ABBG(string prompt)
+        public async Task StreamAnswerAsync(string prompt)
 
         {
 

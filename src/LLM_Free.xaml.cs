@@ -560,7 +560,7 @@ public partial class LLM_Free : ContentPage
 
             // The request runs on a thread-pool thread; UpdateWebViewContentAsync moves back to
             // the main thread for every WebView call.
-            await Task.Run(async () => await ABBG(InputEditor.Text, cancellationToken), cancellationToken);
+            await Task.Run(async () => await StreamAnswerAsync(InputEditor.Text, cancellationToken), cancellationToken);
 
             //多轮会话构造
             JObject userMessage = new JObject();
@@ -659,7 +659,7 @@ public partial class LLM_Free : ContentPage
         }
     }
 
-    public async Task ABBG(string prompt, CancellationToken cancellationToken)
+    public async Task StreamAnswerAsync(string prompt, CancellationToken cancellationToken)
     {
         // Prompts of two characters or fewer return without a request, leaving the buffer empty;
         // the caller still records that turn with an empty assistant reply.
