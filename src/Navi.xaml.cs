@@ -107,7 +107,7 @@ public partial class Navi : ContentPage
                     this.IsEnabled = true;
                     return;
                 }
-                if (await SSSS(MY_CLS))
+                if (await LoadClassQuiz(MY_CLS))
                 {
                     success = true;
                 }
@@ -139,16 +139,14 @@ public partial class Navi : ContentPage
             Class1.User_A = null;
             Class1.Sys_A = null;
             
-            Test QA = new Test();
-            await Navigation.PushAsync(QA);
+            await Navigation.PushAsync(new Test());
         }
         else { await DisplayAlert("提示", "未发现课堂小测", "确定"); }
 
     }
     private async void OnClickedMo(object sender, EventArgs e)
     {
-        OpenModel omo =new OpenModel();
-        await Navigation.PushAsync(omo);
+        await Navigation.PushAsync(new OpenModel());
     }
     private void OnClickedhere(object sender, EventArgs e)
     {
@@ -166,8 +164,7 @@ public partial class Navi : ContentPage
     }
     private async void OnClickedLLM(object sender, EventArgs e)
     {
-        AI_ ll=new AI_();
-        await Navigation.PushAsync(ll);
+        await Navigation.PushAsync(new AI_());
     }
     /// <summary>
     /// Teachers go through the same class pick as quizzes before the quick question is fetched, and
@@ -205,7 +202,7 @@ public partial class Navi : ContentPage
                     this.IsEnabled = true;
                     return;
                 }
-                if (!await SSSS(MY_CLS))
+                if (!await LoadClassQuiz(MY_CLS))
                 {
                     await DisplayAlert("提示", "学生视角切换失败", "确定");
                     LoadingOverlay.IsVisible = false;
@@ -251,7 +248,7 @@ public partial class Navi : ContentPage
         }
         else { await DisplayAlert("提示", "未发现快问快答", "确定"); }
     }
-    //刷教师设置的小测bindclass  SSSS;
+    //刷教师设置的小测bindclass  LoadClassQuiz;
     private async Task<bool> bindclass() {
         MY_cla.Clear();
         MY_clatxt.Clear();
@@ -277,7 +274,7 @@ public partial class Navi : ContentPage
     /// and the method returns true. Otherwise it returns false and leaves teacher_qu and data_JB
     /// empty.
     /// </summary>
-    private async Task<bool> SSSS(string CLS) {
+    private async Task<bool> LoadClassQuiz(string CLS) {
         teacher_qu.Clear();
         Class1.data_JB.Clear();
         string str = await Class1.PostAsync(Class1.joinUserInfo("theClass="+ CLS + "&filed=true&beginTime=" + Class1.ConvertDateTimeInt(System.DateTime.Now.AddDays(-7)) + "&endTime=" + Class1.ConvertDateTimeInt(System.DateTime.Now)+ "&page="+0+"&pageSize="+500), "https://school.example/api/teacher/practice/work/list");
@@ -315,20 +312,19 @@ public partial class Navi : ContentPage
                                         && System.DateTime.Now > dtStart && System.DateTime.Now < dtEnd)
                                     {
                                         //获取题目
-                                        int cco= (int)json["payLoad"]["jobs"][i]["questionCount"];
-                                        if (cco >0)
+                                        int questionCount= (int)json["payLoad"]["jobs"][i]["questionCount"];
+                                        if (questionCount >0)
                                         {
                                             teacher_qu.Clear();
-                                            for (int ii = 0; ii < cco; ii++) 
+                                            for (int ii = 0; ii < questionCount; ii++) 
                                             {
-                                                string ssd = json["payLoad"]["jobs"][i]["questionIds"][ii].ToString();
-                                                teacher_qu.Add(ssd);
+                                                teacher_qu.Add(json["payLoad"]["jobs"][i]["questionIds"][ii].ToString());
                                             }
                                             //无题目名称的老师数据做兼容
                                             string[] Tii2 = title_b[1].Split("SCR");
                                             // Fetches the question bodies for all ids at once,
-                                            // joined by commas. The loop below reads tsts by
-                                            // position, so the server must return at least cco
+                                            // joined by commas. The loop below reads questions by
+                                            // position, so the server must return at least questionCount
                                             // entries.
                                             string str2= await Class1.PostAsync(Class1.joinUserInfo("numberIds="+ string.Join(",", teacher_qu.ToArray())), "https://school.example/api/guest/practice/question/list");
                                             if (str2.IndexOf('{') == 0)
@@ -336,12 +332,12 @@ public partial class Navi : ContentPage
                                                 JObject json2 = JObject.Parse(str2);
                                                 if (json2["code"]?.ToString() == "1")
                                                 {
-                                                    JArray tsts=(JArray)json2["payLoad"];
+                                                    JArray questions=(JArray)json2["payLoad"];
                                                     // sdf is filled field by field. The list fields are
                                                     // created here, so data_JB gets fresh lists for each
                                                     // quiz.
                                                     Class1.pRRRR sdf = default;
-                                                    sdf.N_prb= cco;
+                                                    sdf.N_prb= questionCount;
                                                     sdf.Title= title;
                                                     if (Tii2.Length == 1)
                                                     {
@@ -356,12 +352,12 @@ public partial class Navi : ContentPage
                                                     sdf.IS_DO =new List<bool>();
                                                     sdf.SCO=new List<double>();
                                                     sdf.MoDe = "0";
-                                                    for (int ht = 0; ht < cco; ht++)
+                                                    for (int ht = 0; ht < questionCount; ht++)
                                                     { 
                                                         // A prbID must be an integer string; int.Parse
                                                         // throws on anything else.
-                                                        sdf.prbID.Add(int.Parse(tsts[ht]["numberId"].ToString()));
-                                                        sdf.content.Add(tsts[ht]["content"].ToString());
+                                                        sdf.prbID.Add(int.Parse(questions[ht]["numberId"].ToString()));
+                                                        sdf.content.Add(questions[ht]["content"].ToString());
                                                         sdf.SCO.Add(0.0);
                                                     }
                                                     Class1.data_JB.Add(sdf);
