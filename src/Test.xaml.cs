@@ -15,11 +15,11 @@ namespace RENNEREL
             if (Class1.Sys_A == null)
                 Class1.Sys_A = new string[Class1.data_JB[0].N_prb];
 
-            string GG = Class1.data_JB[0].Title;
+            string title = Class1.data_JB[0].Title;
             // Takes the text between the marker characters and "SCR" in the title as the quiz
             // name; without a match a default title is shown.
             string PATTERN = @"N里N面N是N名N字N(.*?)SCR";
-            Match match = Regex.Match(GG, PATTERN);
+            Match match = Regex.Match(title, PATTERN);
 
             if (match.Success)
             {
@@ -61,8 +61,7 @@ namespace RENNEREL
                 // read it while it is being built.
                 Class1.OPen_txt_file(Class1.data_JB[0].content[i].ToString());
 
-                WorkQ W = new WorkQ();
-                await Navigation.PushAsync(W);
+                await Navigation.PushAsync(new WorkQ());
             }
         }
 
