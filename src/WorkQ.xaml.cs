@@ -139,8 +139,8 @@ public partial class WorkQ : ContentPage
 
         Class1.Sys_A[Class1.Num_pr] = temp[temp.Length - 1];
         // 20003 shows four options (indices 0 to 3); the other choice type shows two (0 and 1).
-        int E = Class1.Method_Solution == 20003 ? 3 : 1;
-        for (int i = 0; i <= E; i++)
+        int lastOption = Class1.Method_Solution == 20003 ? 3 : 1;
+        for (int i = 0; i <= lastOption; i++)
         {
             var radioButton = new RadioButton
             {
@@ -440,8 +440,8 @@ public partial class WorkQ : ContentPage
     {
         if (Class1.SOLUTION.SYM == null) return;
 
-        byte[] C = Convert.FromBase64String(Class1.DCMP(Class1.SOLUTION.SYM));
-        using var bitmap = SKBitmap.Decode(C);
+        byte[] imageBytes = Convert.FromBase64String(Class1.DCMP(Class1.SOLUTION.SYM));
+        using var bitmap = SKBitmap.Decode(imageBytes);
         // Taking the smaller ratio keeps the aspect ratio and fits the whole image. For example, a
         // 200×200 image on an 800×400 canvas gives scale 2, drawn at 400×400 from x 200 to 600.
         float scale = Math.Min(
