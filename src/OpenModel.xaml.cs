@@ -304,7 +304,7 @@ public partial class OpenModel : ContentPage
     private void CalNOF_S(object sender, EventArgs e)
     {
         int NOD =Class1.GET_N_df(2);
-        string NODD = "";
+        string NODD;
         // A result of 0 from mode 2 is reported as geometrically invariant. Any other value,
         // including a negative one, is reported as geometrically variable.
         if (NOD == 0)
