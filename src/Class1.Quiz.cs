@@ -8,7 +8,7 @@ namespace RENNEREL
     public static partial class Class1
     {
         // Quiz
-        public static List<pRRRR> data_JB = new List<pRRRR>();
+        public static List<QuizWork> data_JB = new List<QuizWork>();
         public static int Num_pr;
         public static string[] User_A, Sys_A, _userAnswerTexts, _correctAnswerTexts;
 
@@ -42,7 +42,7 @@ namespace RENNEREL
 
         /// <summary>
         /// Reads a reply {"code":"1","payLoad":{"title":..,"questions":[{"numberId":..,"content":..}]}} into
-        /// data_JB the way Navi.SSSS stores a teacher's quiz.
+        /// data_JB the way Navi.LoadClassQuiz stores a teacher's quiz.
         /// </summary>
         static async Task<bool> Get_Work(string url)
         {
@@ -52,7 +52,7 @@ namespace RENNEREL
             JObject json = JObject.Parse(str);
             if (json["code"]?.ToString() != "1") return false;
             JArray qs = (JArray)json["payLoad"]["questions"];
-            pRRRR work = default;
+            QuizWork work = default;
             work.N_prb = qs.Count;
             work.Title = json["payLoad"]["title"].ToString();
             Match match = Regex.Match(work.Title, "N里N面N是N名N字N(.*?)SCR");

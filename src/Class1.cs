@@ -42,7 +42,7 @@ namespace RENNEREL
             public double DorF;
             public string SYM;
         }
-        public struct pRRRR
+        public struct QuizWork
         {
             public int N_prb;
             public string Title, Name, MoDe;

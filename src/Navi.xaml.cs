@@ -333,34 +333,34 @@ public partial class Navi : ContentPage
                                                 if (json2["code"]?.ToString() == "1")
                                                 {
                                                     JArray questions=(JArray)json2["payLoad"];
-                                                    // sdf is filled field by field. The list fields are
+                                                    // work is filled field by field. The list fields are
                                                     // created here, so data_JB gets fresh lists for each
                                                     // quiz.
-                                                    Class1.pRRRR sdf = default;
-                                                    sdf.N_prb= questionCount;
-                                                    sdf.Title= title;
+                                                    Class1.QuizWork work = default;
+                                                    work.N_prb= questionCount;
+                                                    work.Title= title;
                                                     if (Tii2.Length == 1)
                                                     {
-                                                        sdf.Name = "未命名小测";
+                                                        work.Name = "未命名小测";
                                                     }
                                                     else
                                                     {
-                                                        sdf.Name = Tii2[0];
+                                                        work.Name = Tii2[0];
                                                     }
-                                                    sdf.prbID =new List<int>();
-                                                    sdf.content=new List<string>();
-                                                    sdf.IS_DO =new List<bool>();
-                                                    sdf.SCO=new List<double>();
-                                                    sdf.MoDe = "0";
+                                                    work.prbID =new List<int>();
+                                                    work.content=new List<string>();
+                                                    work.IS_DO =new List<bool>();
+                                                    work.SCO=new List<double>();
+                                                    work.MoDe = "0";
                                                     for (int ht = 0; ht < questionCount; ht++)
                                                     { 
                                                         // A prbID must be an integer string; int.Parse
                                                         // throws on anything else.
-                                                        sdf.prbID.Add(int.Parse(questions[ht]["numberId"].ToString()));
-                                                        sdf.content.Add(questions[ht]["content"].ToString());
-                                                        sdf.SCO.Add(0.0);
+                                                        work.prbID.Add(int.Parse(questions[ht]["numberId"].ToString()));
+                                                        work.content.Add(questions[ht]["content"].ToString());
+                                                        work.SCO.Add(0.0);
                                                     }
-                                                    Class1.data_JB.Add(sdf);
+                                                    Class1.data_JB.Add(work);
                                                     // Returns at the first quiz that matches, so later
                                                     // jobs in the same window are ignored.
                                                     return true;
