@@ -289,7 +289,7 @@ namespace RENNEREL
 		private static void draw_Hinge_k(SKCanvas canvas, SKPoint PP, int ori, int Dx, int Dy)
 		{
 
-			using (SKPaint sKPaint = new SKPaint
+			using (SKPaint paint = new SKPaint
 			{
 				Color = sCr,
 				IsStroke = true,
@@ -313,65 +313,65 @@ namespace RENNEREL
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
 						// Ground line is 16 units from the node; the two links meet it 7 units
 						// either side of centre.
-						canvas.DrawLine(X - 13, Y + 16, X + 13, Y + 16, sKPaint);      //  down line
-						canvas.DrawLine(X, Y, X + 7, Y + 16, sKPaint);                 // rigth hinge
-						canvas.DrawLine(X, Y, X - 7, Y + 16, sKPaint);                    //left line  
-						canvas.DrawLine(X - 13, Y, X + 13, Y, sKPaint);                   // upper line
+						canvas.DrawLine(X - 13, Y + 16, X + 13, Y + 16, paint);      //  down line
+						canvas.DrawLine(X, Y, X + 7, Y + 16, paint);                 // rigth hinge
+						canvas.DrawLine(X, Y, X - 7, Y + 16, paint);                    //left line  
+						canvas.DrawLine(X - 13, Y, X + 13, Y, paint);                   // upper line
 
 						// Each link is drawn as a zig-zag spring segment: 5 straight, three 6-wide
 						// zigs of 2, then 5 straight, adding up to 16 from ground to node.
 						PC.X = X - 7;
 						pN = PC;
 						pN.Y -= 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 
 						PC.X = X + 7;
 						PC.Y = Y + 16;
 						pN = PC;
 						pN.Y -= 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						draw_joint(canvas, new SKPoint(X - 7, Y + 16));
 						draw_joint(canvas, new SKPoint(X + 7, Y + 16));
 						// The top joint is 3 below the node so it sits on the links, not on the
@@ -382,65 +382,65 @@ namespace RENNEREL
 						PC.X = X - 16;
 						PC.Y = Y;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
-						canvas.DrawLine(X - 13, Y + 7, X - 3, Y, sKPaint);
-						canvas.DrawLine(X - 13, Y - 7, X - 3, Y, sKPaint);
-						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
-						canvas.DrawLine(X, Y - 13, X, Y + 13, sKPaint);
+						canvas.DrawLine(X - 13, Y + 7, X - 3, Y, paint);
+						canvas.DrawLine(X - 13, Y - 7, X - 3, Y, paint);
+						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, paint);
+						canvas.DrawLine(X, Y - 13, X, Y + 13, paint);
 
 						PC.Y = Y - 7;
 						pN = PC;
 						pN.X = pN.X + 5;
 
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y -= 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X + 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 6;
 						pN.X = pN.X + 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X + 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X + 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 
 						PC.Y = Y + 7;
 						PC.X = X - 16;
 						pN = PC;
 						pN.X = pN.X + 5;
 
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y -= 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X + 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 6;
 						pN.X = pN.X + 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X + 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X + 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 
 
 						draw_joint(canvas, new SKPoint(X - 16, Y - 7));
@@ -451,65 +451,65 @@ namespace RENNEREL
 						PC.X = X + 16;
 						PC.Y = Y;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
-						canvas.DrawLine(X + 13, Y + 7, X + 3, Y, sKPaint);
-						canvas.DrawLine(X + 13, Y - 7, X + 3, Y, sKPaint);
-						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, sKPaint);
-						canvas.DrawLine(X, Y - 13, X, Y + 13, sKPaint);
+						canvas.DrawLine(X + 13, Y + 7, X + 3, Y, paint);
+						canvas.DrawLine(X + 13, Y - 7, X + 3, Y, paint);
+						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, paint);
+						canvas.DrawLine(X, Y - 13, X, Y + 13, paint);
 
 						PC.Y = Y - 7;
 						pN = PC;
 						pN.X = pN.X - 5;
 
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y -= 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 6;
 						pN.X = pN.X - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 
 						PC.Y = Y + 7;
 						PC.X = X + 16;
 						pN = PC;
 						pN.X = pN.X - 5;
 
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y -= 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 6;
 						pN.X = pN.X - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
 						pN.X = pN.X - 2;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 3;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.X = pN.X - 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 
 						draw_joint(canvas, new SKPoint(X + 16, Y - 7));
 						draw_joint(canvas, new SKPoint(X + 16, Y + 7));
@@ -528,7 +528,7 @@ namespace RENNEREL
 		public static void draw_V_hingeSupport_k(SKCanvas canvas, SKPoint PcP, int Ori, int Dy)
 		{
 			//Ori  0 H-Support down; 1 H-Support up
-			using (SKPaint sKPaint = new SKPaint
+			using (SKPaint paint = new SKPaint
 			{
 				Color = sCr,
 
@@ -553,30 +553,30 @@ namespace RENNEREL
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(1, 0));
 						pN = PC;
 						pN.Y -= 5;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X - 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y - 2;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.Y = pN.Y - 5;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
-						canvas.DrawLine(X - 13, Y + 16, X + 13, Y + 16, sKPaint);
+						canvas.DrawLine(X - 13, Y + 16, X + 13, Y + 16, paint);
 						draw_joint(canvas, new SKPoint(X, Y + 16));
 						draw_joint(canvas, new SKPoint(X, Y));
 						break;
@@ -585,30 +585,30 @@ namespace RENNEREL
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(-1, 0));
 						pN = PC;
 						pN.Y += 5;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y + 2;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X - 6;
 						pN.Y = pN.Y + 2;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X + 6;
 						pN.Y = pN.Y + 2;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.X = pN.X - 3;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
 						pN.Y = pN.Y + 5;
-						canvas.DrawLine(PC, pN, sKPaint);
+						canvas.DrawLine(PC, pN, paint);
 						PC = pN;
-						canvas.DrawLine(X - 13, Y - 16, X + 13, Y - 16, sKPaint);
+						canvas.DrawLine(X - 13, Y - 16, X + 13, Y - 16, paint);
 						draw_joint(canvas, new SKPoint(X, Y - 16));
 						draw_joint(canvas, new SKPoint(X, Y));
 						break;
@@ -623,7 +623,7 @@ namespace RENNEREL
 		public static void draw_H_hingeSupport_k(SKCanvas canvas, SKPoint PcP, int ori, int Dx)
 		{
 			//Ori 0 Left;1 Right
-			using (SKPaint sKPaint = new SKPaint
+			using (SKPaint paint = new SKPaint
 			{
 				Color = sCr,
 
@@ -646,25 +646,25 @@ namespace RENNEREL
 						X -= Dx; PC.X = X - 16;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, -1));
 
-						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, sKPaint);
+						canvas.DrawLine(X - 16, Y - 13, X - 16, Y + 13, paint);
 						pN = PC;
 						// The spring runs 5+2+2+2+5 = 16 in x, ending back at the shifted node.
-						pN.X = pN.X + 5; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X + 5; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
-						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, sKPaint);
+						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
-						pN.X = pN.X + 2; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X + 2; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 6;
-						pN.X = pN.X + 2; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X + 2; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
-						pN.X = pN.X + 2; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X + 2; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
-						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, sKPaint);
+						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
-						pN.X = pN.X + 5; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X + 5; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						draw_joint(canvas, new SKPoint(X - 16, Y));
 						draw_joint(canvas, new SKPoint(X, Y));
@@ -675,25 +675,25 @@ namespace RENNEREL
 						PC.X = X + 16;
 						Draw_Sup_Base(canvas, PC, (float)sico_alph(0, 1));
 
-						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, sKPaint);
+						canvas.DrawLine(X + 16, Y - 13, X + 16, Y + 13, paint);
 						pN = PC;
 						pN.X = pN.X - 5;
-						canvas.DrawLine(pN, PC, sKPaint);
+						canvas.DrawLine(pN, PC, paint);
 						PC = pN;
-						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, sKPaint);
+						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
-						pN.X = pN.X - 2; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X - 2; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y - 6;
-						pN.X = pN.X - 2; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X - 2; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						pN.Y = pN.Y + 6;
-						pN.X = pN.X - 2; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X - 2; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
-						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, sKPaint);
+						pN.Y = pN.Y - 3; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
-						pN.X = pN.X - 5; canvas.DrawLine(pN, PC, sKPaint);
+						pN.X = pN.X - 5; canvas.DrawLine(pN, PC, paint);
 						PC = pN;
 						draw_joint(canvas, new SKPoint(X + 16, Y));
 						draw_joint(canvas, new SKPoint(X, Y));
