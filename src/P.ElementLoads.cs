@@ -389,7 +389,7 @@ namespace RENNEREL
             n = (int)((float)(2 * Math.PI * R * Math.Abs(D1) / 360d) / 12f);
             if (n == 0) n = 1;
             if ((NQM_flag == -1) & Class1.Unit_flag) STRW = STRW + "kN/m";
-            bool flag = true;
+            bool labelPending = true;
             for (i = 0; i <= n; i++)
             {
                 ON1 = new SKPoint
@@ -408,7 +408,7 @@ namespace RENNEREL
                 D0 = D0 + D1 / n;
                 // The label is written once, just past the middle arrow, 30 units out from the
                 // arc.
-                if ((i > n / 2) & (flag))
+                if ((i > n / 2) & (labelPending))
                 {
                     ON3 = new SKPoint
                     (
@@ -417,7 +417,7 @@ namespace RENNEREL
                     );
 
                     plot_Text(sender, ON3.X, ON3.Y, STRW, 12, 0f, 1, paint1.Color, 1, 1, 0);
-                    flag = false;
+                    labelPending = false;
                 }
             }
             paint1.Dispose();
